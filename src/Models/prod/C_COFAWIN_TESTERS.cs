@@ -1,0 +1,11 @@
+namespace CaldaVel.Models.prod {
+    /// <summary>
+    /// Tester entry; colegiado is an int here, while the query DTO reads it as a string.
+    /// </summary>
+    public class C_COFAWIN_TESTERS
+    {
+        public int id { get; set; }
+        public int colegiado { get; set; }
+        public bool softDelete { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+namespace CaldaVel.Models.prod
+{
+    using System;
+    
+    public partial class HISTORIAL_CAMBIOS_PRODUCTOS
+    {
+        /// <summary>
+        /// One product change, holding old and new prices as doubles.
+        /// </summary>
+        public int idHistorialCambio { get; set; }
+        public int idProducto { get; set; }
+        public Nullable<int> idTipoCambio { get; set; }
+        public Nullable<System.DateTime> fecha { get; set; }
+        public Nullable<double> precioAnterior { get; set; }
+        public Nullable<double> precioNuevo { get; set; }
+        public string masInfo { get; set; }
+    }
+}

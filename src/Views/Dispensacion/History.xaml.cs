@@ -1,0 +1,64 @@
+using CaldaVel.Utils;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using System.Windows.Input;
+
+namespace CaldaVel.Views.Dispensacion
+{
+    /// <summary>
+    /// Lógica de interacción para History.xaml
+    /// </summary>
+    public partial class History : UserControl
+    {
+        public double myHeight { get; set; }
+
+        public History()
+        {
+            InitializeComponent();
+
+            // Dispensations are synced only when an update is flagged and the connection works.
+            // The flag is set to "yes" only if the sync reports success.
+            if (Tools.DoUpdateDispensacion() && Tools.OKConnection() && Tools.DispensacionesSync())
+            {
+                Tools.DispensacionesUpdatedToYes();
+            }
+
+            myHeight = Tools.getTotalHeight() - 285;
+            this.ScrollV.Height = myHeight - 00;
+            // The grid is 20 units shorter than the scroll viewer it sits in.
+            this.Grid.Height = myHeight - 20;
+            
+            ListToDatagrid(HistoryClass.getListHistoryClass(13));
+        }
+
+        public void ListToDatagrid(List<HistoryClass> myList)
+        {
+            this.myDataGrid.DataContext = myList;
+        }
+
+        /// <summary>
+        /// Each click opens a new, non-modal dialog that stays on top of the others.
+        /// </summary>
+        private void myDataGrid_MouseClick(object sender, MouseButtonEventArgs e)
+        {
+            // Clicks on the header or on empty space leave no selected row.
+            if (this.myDataGrid.SelectedItem == null) return;
+         
+            // The grid is bound to a List of HistoryClass, so every row casts to that type.
+            HistoryClass historyClass = (HistoryClass)this.myDataGrid.SelectedItem;
+            ShowQuestionDialog histData = new ShowQuestionDialog
+            {
+                txConsulta = { Text = historyClass.consulta },
+                txEnviada = { Text = historyClass.enviado },
+                txFecha = { Text = historyClass.fecha },
+                txDisp = { Text = historyClass.comprobadaDispensacion },
+                txFechaDisp = { Text = historyClass.fechaHoraDispensacion },
+                txSIP = { Text = historyClass.sip },
+                txCodigos = { Text = historyClass.codigoProducto },
+                Topmost = true,
+            };
+            histData.Activate();
+            histData.Show();
+        }
+    }
+}
