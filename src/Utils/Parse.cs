@@ -1,4 +1,3 @@
-using CaldaVel.Controllers.Utils;
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -6,7 +6,7 @@ namespace CaldaVel.Models.prod {
     /// Product category entity; the constructor starts PRODUCTOS as an empty set, so it is never
     /// null after construction.
     /// </summary>
-    public class CATEGORIAS_PRODUCTOS
+    public partial class CATEGORIAS_PRODUCTOS
     {
         public CATEGORIAS_PRODUCTOS()
         {

@@ -7,7 +7,6 @@ namespace CaldaVel.Models.prod
         /// <summary>
         /// Raw product table with imported column names; they must match the mapping exactly.
         /// </summary>
-        public int id { get; set; }
         /// <summary>
         /// article is required while most other columns are nullable.
         /// </summary>

@@ -5,7 +5,7 @@ namespace CaldaVel.Models.prod {
     /// One published client release. ORDER BY id picks the newest one, not Version, and a NULL
     /// testMode row matches neither mode.
     /// </summary>
-    public class C_COFAWIN
+    public partial class C_COFAWIN
     {
         public int id { get; set; }
         public float Version { get; set; }

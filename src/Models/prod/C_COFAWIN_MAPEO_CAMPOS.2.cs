@@ -6,7 +6,6 @@ namespace CaldaVel.Models.prod
         /// Maps a source field to a MySQL table and column; the names are stored as text and not
         /// checked.
         /// </summary>
-        public int id { get; set; }
         public string field_cofawin { get; set; }
         public string table_mysql { get; set; }
         public string field_mysql { get; set; }

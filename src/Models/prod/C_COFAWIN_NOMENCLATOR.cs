@@ -3,7 +3,7 @@ namespace CaldaVel.Models.prod {
     /// Catalogue row for display. Every value, prices included, is stored as a string, so any math
     /// or sorting needs parsing first.
     /// </summary>
-    public class C_COFAWIN_NOMENCLATOR
+    public partial class C_COFAWIN_NOMENCLATOR
     {
         public int Id { get; set; }
         public string Categoria { get; set; }

@@ -7,7 +7,6 @@ namespace CaldaVel.Models.prod
         /// <summary>
         /// Pairs a tester code with catalogue and source article numbers.
         /// </summary>
-        public int id { get; set; }
         public Nullable<int> codigo { get; set; }
         public string nombre { get; set; }
         public Nullable<int> articulo_catalogo { get; set; }

@@ -2,7 +2,7 @@ namespace CaldaVel.Models.prod {
     /// <summary>
     /// Tester entry; colegiado is an int here, while the query DTO reads it as a string.
     /// </summary>
-    public class C_COFAWIN_TESTERS
+    public partial class C_COFAWIN_TESTERS
     {
         public int id { get; set; }
         public int colegiado { get; set; }

@@ -4,7 +4,7 @@ namespace CaldaVel.Models.prod {
     /// <summary>
     /// Last notice date for each colegiado; null means no notice recorded.
     /// </summary>
-    public class C_COFAWIN_TOASTS_USER_DATE
+    public partial class C_COFAWIN_TOASTS_USER_DATE
     {
         public int id { get; set; }
         public string colegiado { get; set; }

@@ -7,7 +7,6 @@ namespace CaldaVel.Models.prod
         /// <summary>
         /// Related product values stored in doubles, so rounding can differ from decimal prices.
         /// </summary>
-        public int id { get; set; }
         public Nullable<int> pre { get; set; }
         public string name { get; set; }
         public Nullable<int> cod { get; set; }

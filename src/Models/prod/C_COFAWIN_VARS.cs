@@ -4,7 +4,7 @@ namespace CaldaVel.Models.prod {
     /// <summary>
     /// Setting for the number of notification days; null means it is unset.
     /// </summary>
-    public class C_COFAWIN_VARS
+    public partial class C_COFAWIN_VARS
     {
         public int id { get; set; }
         public Nullable<int> Nomenclator_Dias_Notificaciones { get; set; }

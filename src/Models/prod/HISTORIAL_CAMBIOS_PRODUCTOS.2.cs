@@ -10,7 +10,6 @@ namespace CaldaVel.Models.prod
         public int idHistorialCambio { get; set; }
         public int idProducto { get; set; }
         public Nullable<int> idTipoCambio { get; set; }
-        public Nullable<System.DateTime> fecha { get; set; }
         public Nullable<double> precioAnterior { get; set; }
         public Nullable<double> precioNuevo { get; set; }
         public string masInfo { get; set; }

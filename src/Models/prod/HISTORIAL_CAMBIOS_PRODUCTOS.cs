@@ -5,7 +5,7 @@ namespace CaldaVel.Models.prod {
     /// Product change log keyed by codesp, with flags for new and deleted products and a text
     /// description of the changes.
     /// </summary>
-    public class HISTORIAL_CAMBIOS_PRODUCTOS
+    public partial class HISTORIAL_CAMBIOS_PRODUCTOS
     {
         public int id { get; set; }
         public System.DateTime fecha { get; set; }

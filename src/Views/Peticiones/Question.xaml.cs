@@ -7,7 +7,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using FontAwesome.WPF;
-using CaldaVel.DAL;
 using CaldaVel.DTO;
 using CaldaVel.Models.local;
 using CaldaVel.Utils;
