@@ -30,7 +30,7 @@ namespace CaldaVel.Views.Dudas
         {
             // The host window must be CaldaVel.Main. The cast throws otherwise, and GetWindow
             // returns null before this control is attached to a window.
-            CaldaVel.Main myVentana = (CaldaVel.Main)Window.GetWindow(this);
+            CaldaVel.Views.Main myVentana = (CaldaVel.Views.Main)Window.GetWindow(this);
             myVentana.totalWindow();
             // A new screen is created on every click, so the history sync and list load run again
             // each time.
@@ -42,7 +42,7 @@ namespace CaldaVel.Views.Dudas
 
         private void btConsulta_Click(object sender, RoutedEventArgs e)
         {
-            CaldaVel.Main myVentana = (CaldaVel.Main)Window.GetWindow(this);
+            CaldaVel.Views.Main myVentana = (CaldaVel.Views.Main)Window.GetWindow(this);
             myVentana.totalWindow();
             Question consulta = new Question();
             myVentana.changeScreen(consulta, null);
@@ -52,7 +52,7 @@ namespace CaldaVel.Views.Dudas
 
         private void btHistorial_Click(object sender, RoutedEventArgs e)
         {
-            CaldaVel.Main myVentana = (CaldaVel.Main)Window.GetWindow(this);
+            CaldaVel.Views.Main myVentana = (CaldaVel.Views.Main)Window.GetWindow(this);
             myVentana.totalWindow();
             myVentana.changeScreen(new History(), null);
             thisButtonInactive(btPreguntas); thisButtonInactive(btConsulta); thisButtonActive(btHistorial);

@@ -3,6 +3,8 @@ using CaldaVel.DTO;
 using CaldaVel.Models.DTOs;
 using CaldaVel.Models.Query;
 using CaldaVel.Models.prod;
+using PRODUCTOS = CaldaVel.Models.DTOs.PRODUCTOS;
+using CATEGORIAS_PRODUCTOS = CaldaVel.Models.prod.CATEGORIAS_PRODUCTOS;
 using System;
 using System.Collections.Generic;
 using System.Linq;
