@@ -30,7 +30,7 @@ namespace MySql.Data.EntityFramework
             new[] { "integer", "Int32", "" },
             new[] { "uint", "Int64", "" },
             new[] { "bigint", "Int64", "" },
-            new[] { "ubigint", "Decimal", "" },
+            new[] { "ubigint", "Decimal", UDec() },
             new[] { "year", "Int16", "" },
             new[] { "float", "Single", "" },
             new[] { "double", "Double", "" },
@@ -64,6 +64,10 @@ namespace MySql.Data.EntityFramework
         private static string Dec() =>
             "<Precision Minimum=\"1\" Maximum=\"65\" DefaultValue=\"10\" Constant=\"false\" />" +
             "<Scale Minimum=\"0\" Maximum=\"30\" DefaultValue=\"0\" Constant=\"false\" />";
+
+        private static string UDec() =>
+            "<Precision Minimum=\"20\" Maximum=\"20\" DefaultValue=\"20\" Constant=\"true\" />" +
+            "<Scale Minimum=\"0\" Maximum=\"0\" DefaultValue=\"0\" Constant=\"true\" />";
 
         private static string Prec(int max) =>
             $"<Precision Minimum=\"0\" Maximum=\"{max}\" DefaultValue=\"0\" Constant=\"{(max == 0 ? "true" : "false")}\" />";

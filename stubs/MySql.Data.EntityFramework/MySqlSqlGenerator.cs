@@ -76,7 +76,8 @@ namespace MySql.Data.EntityFramework
 
         private static MySqlParameter CreateParameter(string name, TypeUsage type, object value)
         {
-            var p = new MySqlParameter { ParameterName = "@" + name, Direction = ParameterDirection.Input };
+            // Named without "@": EF finds the tree's parameters again by their bare names to set values.
+            var p = new MySqlParameter { ParameterName = name, Direction = ParameterDirection.Input };
             var dbType = DbTypeOf(type);
             if (dbType.HasValue) p.DbType = dbType.Value;
             p.IsNullable = true;
