@@ -111,6 +111,20 @@ namespace MySql.Data.EntityFramework
         /// <summary>The token this manifest was asked for (kept only for information).</summary>
         public string Token { get; }
 
+        /// <summary>LINQ's StartsWith/EndsWith/Contains with a constant become LIKE with this escape character.</summary>
+        public override bool SupportsEscapingLikeArgument(out char escapeCharacter)
+        {
+            escapeCharacter = MySqlSqlGenerator.LikeEscape;
+            return true;
+        }
+
+        public override string EscapeLikeArgument(string argument)
+        {
+            if (argument == null) throw new ArgumentNullException(nameof(argument));
+            char e = MySqlSqlGenerator.LikeEscape;
+            return argument.Replace(e.ToString(), new string(e, 2)).Replace("%", e + "%").Replace("_", e + "_");
+        }
+
         protected override XmlReader GetDbInformation(string informationType) => null;
 
         private static int? IntFacet(TypeUsage tu, string name)

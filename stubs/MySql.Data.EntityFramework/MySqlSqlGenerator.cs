@@ -22,7 +22,7 @@ namespace MySql.Data.EntityFramework
 {
     internal sealed class MySqlSqlGenerator
     {
-        private const char LikeEscape = '~';
+        internal const char LikeEscape = '~';
 
         private readonly MySqlCommand command = new MySqlCommand();
         private readonly Dictionary<string, string> aliases = new Dictionary<string, string>();
@@ -452,8 +452,7 @@ namespace MySql.Data.EntityFramework
                 }
                 case DbCastExpression cast: return Cast(cast);
                 case DbLikeExpression like:
-                    return "(" + Expr(like.Argument) + " LIKE " + Expr(like.Pattern)
-                        + (like.Escape is DbNullExpression ? "" : " ESCAPE " + Expr(like.Escape)) + ")";
+                    return "(" + Expr(like.Argument) + " LIKE " + Expr(like.Pattern) + LikeEscapeClause(like.Escape) + ")";
                 case DbInExpression inx:
                     return "(" + Expr(inx.Item) + " IN (" + string.Join(", ", inx.List.Select(Expr)) + "))";
                 case DbFunctionExpression f: return Function(f);
@@ -462,6 +461,15 @@ namespace MySql.Data.EntityFramework
                 default:
                     throw new NotSupportedException("Expression not supported by this MySQL provider: " + e.ExpressionKind);
             }
+        }
+
+        private string LikeEscapeClause(DbExpression escape)
+        {
+            if (escape is DbNullExpression) return "";
+            // A plain one-character escape is written as a literal (MySQL wants a constant there).
+            if (escape is DbConstantExpression c && c.Value is string s && s.Length == 1 && s != "'" && s != "\\")
+                return " ESCAPE '" + s + "'";
+            return " ESCAPE " + Expr(escape);
         }
 
         private static string CompareOp(DbExpressionKind kind)
