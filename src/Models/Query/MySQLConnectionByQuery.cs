@@ -6,18 +6,18 @@ using System.Collections.Generic;
 
 namespace CaldaVel.Models.Query {
     /// <summary>
-    /// Data access for the client, using raw MySqlClient queries against one fixed connection
-    /// string; every method opens its own connection and reads the whole result into a list.
+    /// Data access for the client, using raw MySqlClient queries against one connection string
+    /// read from the config; every method opens its own connection and reads the whole result into a list.
     /// </summary>
     public class MySQLConnectionByQuery {
 
         #region ConnectionString
 
         /// <summary>
-        /// Every method in this class builds its connection from this one string, so changing it
-        /// moves all reads and the test insert together.
+        /// Every method in this class builds its connection from this one string, the config entry
+        /// named syvodex_web_pro.
         /// </summary>
-        private string connectionString = "Server=203.0.113.10;Database=syvodex_web_pro;Uid=syvodex_web_pro;password=YOUR_DB_PASSWORD;";
+        private string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["syvodex_web_pro"].ConnectionString;
         #endregion ConnectionString
 
         #region Productos

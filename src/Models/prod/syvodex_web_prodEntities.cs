@@ -6,11 +6,10 @@ namespace CaldaVel.Models.prod
     public partial class syvodex_web_prodEntities : DbContext
     {
         /// <summary>
-        /// The connection string is written into the constructor rather than read from the config
-        /// file, so moving to another server means changing this line.
+        /// The connection is read from the config entry named syvodex_web_prodEntities.
         /// </summary>
         public syvodex_web_prodEntities()
-            : base("metadata=res://*/Models.prod.prodModel.csdl|res://*/Models.prod.prodModel.ssdl|res://*/Models.prod.prodModel.msl;provider=MySql.Data.MySqlClient;provider connection string='server=203.0.113.10;user id=web_user;password=YOUR_PASSWORD;persistsecurityinfo=True;database=syvodex_web_pro'")
+            : base("name=syvodex_web_prodEntities")
         {
         }
     
