@@ -6,8 +6,8 @@ using System.Collections.Generic;
 
 namespace CaldaVel.Models.Query {
     /// <summary>
-    /// Data access for the client, using raw MySqlClient queries against one connection string
-    /// read from the config; every method opens its own connection and reads the whole result into a list.
+    /// Data access for the client, using raw MySqlClient queries against one configured connection
+    /// string; every method opens its own connection and reads the whole result into a list.
     /// </summary>
     public class MySQLConnectionByQuery {
 
