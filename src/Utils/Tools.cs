@@ -33,7 +33,7 @@ namespace CaldaVel.Utils
         /// <summary>
         /// The schema of the local tables, embedded beside the local model.
         /// </summary>
-        private const string LocalSchemaResource = "CaldaVel.Models.local.COFALOCAL.sql";
+        private const string LocalSchemaResource = "Models.local.COFALOCAL.sql";
 
         /// <summary>
         /// The single L_SYSTEM row that holds the last FAQ update and the sync flags.
