@@ -42,7 +42,11 @@ namespace CaldaVel.Tests
                 }
             }
             Tools.SetDirectory();
-            File.Delete(Path.Combine(Tools.getBasePath(), Constants.FolderSqlite, Tools.LocalDatabaseFile));
+            string local = Path.Combine(Tools.getBasePath(), Constants.FolderSqlite, Tools.LocalDatabaseFile);
+            if (File.Exists(local))
+            {
+                File.Delete(local);
+            }
             Tools.DatabaseInstalled();
         }
 

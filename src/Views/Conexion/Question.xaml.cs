@@ -168,11 +168,11 @@ namespace CaldaVel.Views.Conexion
                                        // Tools.maxCONSULTAS_DUDAS.
                                        consultaLocal.idConsulta = consultaProd.idConsulta;
                                        consultaProd.emailEnviado = false;
-                                       // This second context does not track consultaProd, so the
-                                       // flag and email changes above are not written by this
-                                       // SaveChanges.
+                                       // The second context attaches the row as modified, so the
+                                       // flag and email changes above are written.
                                        using (Models.prod.syvodex_web_prodEntities dbp = new Models.prod.syvodex_web_prodEntities())
                                        {
+                                           dbp.Entry(consultaProd).State = System.Data.Entity.EntityState.Modified;
                                            dbp.SaveChanges();
                                        }
                                    }
