@@ -233,10 +233,10 @@ namespace CaldaVel.BL
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
                 sql += " WHERE Id IN";
                 sql += "(";
-                sql += "SELECT id";
+                sql += "SELECT MAX(id)";
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
                 // Rows whose cambios text is two characters or shorter, such as an empty JSON
-                // object, are left out. Grouping by codesp leaves one row per product.
+                // object, are left out. Grouping by codesp leaves one row per product, its newest.
                 sql += " WHERE LENGTH(cambios) > 2 AND fecha >= @fechaCorte";
                 sql += " GROUP BY codesp";
                 sql += ")";
@@ -270,9 +270,9 @@ namespace CaldaVel.BL
 
                     C_COFAWIN_VARS varGeneral = new C_COFAWIN_VARS();
                     varGeneral = context.C_COFAWIN_VARS.Where(x => x.id == 1).FirstOrDefault();
-                    // When the C_COFAWIN_VARS row with id 1 is missing, the maximum falls back to
-                    // 3 days.
-                    int maxNomenclatorDias = varGeneral != null ? varGeneral.Nomenclator_Dias_Notificaciones.Value : 3;
+                    // When the C_COFAWIN_VARS row with id 1 or its day count is missing, the maximum
+                    // falls back to 3 days.
+                    int maxNomenclatorDias = varGeneral != null && varGeneral.Nomenclator_Dias_Notificaciones.HasValue ? varGeneral.Nomenclator_Dias_Notificaciones.Value : 3;
 
                     double numDias = (DateTime.Now - fechaUltimoAviso).TotalDays;
                     if (numDias > maxNomenclatorDias)
@@ -801,11 +801,11 @@ namespace CaldaVel.BL
                         string valorCorespondiente = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : root;
 
                         // Every entry after the first is put on its own line. A cleared value (an
-                        // empty "nuevo") uses the "no longer" text, which takes only the field
+                        // empty or null "nuevo") uses the "no longer" text, which takes only the field
                         // name.
                         if (i > 0)
                         {
-                            if (kvp.Value.nuevo != "")
+                            if (!string.IsNullOrEmpty(kvp.Value.nuevo))
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault().Descripcion_usuario : "ha cambiado de {0} a {1}";
                                 res += System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente, kvp.Value.nuevo);
@@ -823,9 +823,7 @@ namespace CaldaVel.BL
                             if (string.IsNullOrEmpty(kvp.Value.nuevo))
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
-                                // When the first field was cleared, the result starts with a
-                                // newline; a changed first field does not.
-                                res = System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
+                                res = string.Format(textoBaseCambio, valorCorespondiente);
                             }
                             else
                             {

@@ -49,11 +49,9 @@ namespace CaldaVel.Models.Query {
                         while (reader.Read()) {
                             var item = new PRODUCTOS();
 
-                            // idProducto and idCategoria have no empty check, so a DBNull in
-                            // either makes Convert.ToInt32 throw and aborts the whole load.
                             item.idProducto = Convert.ToInt32(reader[nameof(item.idProducto)]);
                             item.nombre = reader[nameof(item.nombre)]?.ToString();
-                            item.idCategoria = Convert.ToInt32(reader[nameof(item.idCategoria)]);
+                            item.idCategoria = reader[nameof(item.idCategoria)] is DBNull ? tempNullInt : Convert.ToInt32(reader[nameof(item.idCategoria)]);
                             item.codpresfarma = reader[nameof(item.codpresfarma)]?.ToString();
                             item.descripcionpf = reader[nameof(item.descripcionpf)]?.ToString();
                             item.codesp = reader[nameof(item.codesp)]?.ToString();
@@ -134,9 +132,7 @@ namespace CaldaVel.Models.Query {
 
                             item.idCategoria = Convert.ToInt32(reader[nameof(item.idCategoria)]);
                             item.nombre = reader[nameof(item.nombre)].ToString();
-                            // orden is read with no empty check, so a NULL orden throws here even
-                            // though the entity property is nullable.
-                            item.orden = Convert.ToInt32(reader[nameof(item.orden)]);
+                            item.orden = reader[nameof(item.orden)] is DBNull ? (int?)null : Convert.ToInt32(reader[nameof(item.orden)]);
 
                             _res.Add(item);
                         }
