@@ -62,8 +62,8 @@ namespace CaldaVel.Tests
         }
 
         /// <summary>
-        /// Each field on its own line, cleared fields (empty or null) with the "no longer" text, labels
-        /// matched without case, an unmapped field by its lowercased name; a new product only says so.
+        /// One line per field; cleared (empty or null) fields say so; labels matched without case,
+        /// unmapped fields by their lowercased name; a new product only says it is new.
         /// </summary>
         [Fact]
         public void ChangeTextsFollowTheFieldMapping()
@@ -91,8 +91,7 @@ namespace CaldaVel.Tests
         }
 
         /// <summary>
-        /// The toast counts from the member's last notice, but never further back than the
-        /// configured days (3 when unset); a member never noticed counts the configured days.
+        /// From the last notice, but at most the configured days back (3 when unset).
         /// </summary>
         [Theory]
         [InlineData(null, "4", 4 * 24)]

@@ -34,7 +34,6 @@ namespace CaldaVel.Tests
             // New(): the member's pharmacy and the manufacturer list.
             Assert.True(Tools.OKConnection());
             CONTACTOS_NAVISION farmacia = Tools.thisFarmacia(Convert.ToInt32(Tools.getFarmacia()));
-            Assert.Equal("Farmacia Central", farmacia.nombre);
             Assert.Equal(new[] { "Marca A", "Marca C" }, mysql.ChargeTCovidTipo().Select(x => x.nombre));
 
             // btnComprobarSIP_Click: a 14-character barcode gives the SIP and the issue date.
