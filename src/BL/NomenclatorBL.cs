@@ -233,10 +233,10 @@ namespace CaldaVel.BL
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
                 sql += " WHERE Id IN";
                 sql += "(";
-                sql += "SELECT MAX(id)";
+                sql += "SELECT id";
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
                 // Rows whose cambios text is two characters or shorter, such as an empty JSON
-                // object, are left out. Grouping by codesp leaves one row per product, its newest.
+                // object, are left out. Grouping by codesp leaves one row per product.
                 sql += " WHERE LENGTH(cambios) > 2 AND fecha >= @fechaCorte";
                 sql += " GROUP BY codesp";
                 sql += ")";
@@ -823,7 +823,9 @@ namespace CaldaVel.BL
                             if (string.IsNullOrEmpty(kvp.Value.nuevo))
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
-                                res = string.Format(textoBaseCambio, valorCorespondiente);
+                                // When the first field was cleared, the result starts with a
+                                // newline; a changed first field does not.
+                                res = System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
                             }
                             else
                             {

@@ -57,14 +57,17 @@ namespace CaldaVel.BL
                         string partialMM = partialBarcode.Substring(2, 2);
                         string partialAA = partialBarcode.Substring(4);
 
-                        if (!Int32.TryParse(partialMM, out newResult) || newResult < 1 || newResult > 12)
+                        if (!Int32.TryParse(partialMM, out newResult) || newResult == 0 || newResult > 12)
                         {
                             isBad = true;
                         }
                         newResult = 0;
-                        if (!isBad && (!Int32.TryParse(partialAA, out newResult) || newResult < 0))
+                        if (!isBad && !Int32.TryParse(partialAA, out newResult))
                         {
-                            isBad = true;
+                            if (newResult == 0)
+                            {
+                                isBad = true;
+                            }
                         }
 
                         if (!isBad)

@@ -38,11 +38,11 @@ namespace CaldaVel.Utils
 
             generatedText += str;
             // Files go under Logs\yyyy\MM\dd\yyyyMMdd.log beside the executable, for example
-            // Logs\2024\03\05\20240305.log, one file per day and appended; Path.Combine puts the
-            // separator of the system in.
-            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", System.DateTime.Now.ToString("yyyy"), System.DateTime.Now.ToString("MM"), System.DateTime.Now.ToString("dd"));
+            // Logs\2024\03\05\20240305.log, one file per day and appended.
+            var route = System.DateTime.Now.ToString("yyyy") + "\\" + System.DateTime.Now.ToString("MM") + "\\" + System.DateTime.Now.ToString("dd") + "\\";
+            var folder = AppDomain.CurrentDomain.BaseDirectory + "Logs\\" + route;
             var datenow = System.DateTime.Now.ToString("yyyyMMdd") + ".log";
-            var file = Path.Combine(folder, datenow);
+            var file = folder + datenow;
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);
@@ -65,9 +65,10 @@ namespace CaldaVel.Utils
         {
             string generatedText = "[" + System.DateTime.Now.ToString("HH:mm:ss") + "] -> ";
             generatedText += str;
-            var folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", System.DateTime.Now.ToString("yyyy"), System.DateTime.Now.ToString("MM"), System.DateTime.Now.ToString("dd"));
+            var route = System.DateTime.Now.ToString("yyyy") + "\\" + System.DateTime.Now.ToString("MM") + "\\" + System.DateTime.Now.ToString("dd") + "\\";
+            var folder = AppDomain.CurrentDomain.BaseDirectory + "Logs\\" + route;
             var datenow = System.DateTime.Now.ToString("yyyyMMdd") + ".log";
-            var file = Path.Combine(folder, datenow);
+            var file = folder + datenow;
             if (!Directory.Exists(folder))
             {
                 Directory.CreateDirectory(folder);

@@ -26,7 +26,7 @@ namespace CaldaVel.Tests
         private static string TodaysLog()
         {
             DateTime now = DateTime.Now;
-            return File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Logs", now.ToString("yyyy"), now.ToString("MM"), now.ToString("dd"), now.ToString("yyyyMMdd") + ".log"));
+            return File.ReadAllText(AppDomain.CurrentDomain.BaseDirectory + "Logs\\" + now.ToString("yyyy") + "\\" + now.ToString("MM") + "\\" + now.ToString("dd") + "\\" + now.ToString("yyyyMMdd") + ".log");
         }
 
         [Fact]

@@ -42,11 +42,12 @@ namespace CaldaVel.Tests
                 new PRODUCTOS { idProducto = 2, codesp = "700002", idCategoria = 1, descripcionpf = "Amoxicilina" },
                 new PRODUCTOS { idProducto = 3, codesp = "700003", idCategoria = 1, descripcionpf = "Paracetamol", preciofacturacion = 14.00m },
                 new PRODUCTOS { idProducto = 4, codesp = "700004", idCategoria = 1, descripcionpf = "Antiguo" },
-                Change(1, "700001", 48, "{\"situacion\":{\"nuevo\":\"B\",\"antiguo\":\"A\"}}"),
-                Change(2, "700001", 1, "{\"preciofacturacion\":{\"nuevo\":\"12.50\",\"antiguo\":\"10.00\"}}"),
+                Change(1, "700001", 1, "{\"preciofacturacion\":{\"nuevo\":\"12.50\",\"antiguo\":\"10.00\"}}"),
+                Change(2, "700001", 48, "{\"situacion\":{\"nuevo\":\"B\",\"antiguo\":\"A\"}}"),
                 Change(3, "700002", 3, "{\"codesp\":{\"nuevo\":\"700002\",\"antiguo\":\"\"}}", esnuevo: true),
                 Change(4, "700004", 24 * 30, "{\"situacion\":{\"nuevo\":\"B\",\"antiguo\":\"A\"}}"),
-                new PRODUCTOS_CAMBIOS_PRECIO { codProducto = "700003", cambiosPrecioPVPIva = 15.00m, cambiosPrecioFechaCambio = upcoming });
+                new PRODUCTOS_CAMBIOS_PRECIO { codProducto = "700003", cambiosPrecioPVPIva = 15.00m, cambiosPrecioFechaCambio = upcoming },
+                new PRODUCTOS_CAMBIOS_PRECIO { codProducto = "700003", cambiosPrecioPVPIva = 13.00m, cambiosPrecioFechaCambio = Now.AddDays(-4) });
 
             // Changes.LoadDataGrid, in its order.
             NomenclatorBL.Charge_LIST_PRODUCTOS_CAMBIOS_PRECIO();
@@ -59,6 +60,7 @@ namespace CaldaVel.Tests
                 (rows[0].cambio, rows[0].colUltimoPrecio, rows[0].colInfo));
             Assert.Equal("Producto nuevo en el nomenclátor", rows[1].cambio);
             Assert.Equal(("", "15,00", upcoming.ToString("dd/MM/yyyy")), (rows[2].cambio, rows[2].colPrecioNuevo, rows[2].colFechaNuevoCambio));
+            Assert.Equal(2, NomenclatorBL.LIST_PRODUCTOS_CAMBIOS_PRECIOs.Count(x => x.codProducto == "700003"));
         }
 
         /// <summary>
@@ -86,7 +88,7 @@ namespace CaldaVel.Tests
             }
 
             string json = "{\"Situacion\":{\"nuevo\":\"\",\"antiguo\":\"A\"},\"PVPIVA\":{\"nuevo\":\"3.00\",\"antiguo\":\"2.00\"},\"Visado\":{\"nuevo\":null,\"antiguo\":\"S\"}}";
-            Assert.Equal(string.Join(Environment.NewLine, "Ya no hay Situación", "PVP con IVA ha cambiado a 3.00", "Ya no hay visado"), Text(false, json));
+            Assert.Equal(string.Join(Environment.NewLine, "", "Ya no hay Situación", "PVP con IVA ha cambiado a 3.00", "Ya no hay visado"), Text(false, json));
             Assert.Equal("Es un producto nuevo", Text(true, json));
         }
 

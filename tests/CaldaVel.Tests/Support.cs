@@ -2,26 +2,11 @@ using MySql.Data.MySqlClient;
 using System;
 using System.Configuration;
 using System.Globalization;
-using System.IO;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using Xunit.Sdk;
 
 namespace CaldaVel.Tests
 {
-    public static class LocalFolder
-    {
-        /// <summary>
-        /// TestData.Reset deletes the local file before the app creates it again, and File.Delete
-        /// throws when the SqLite folder itself is missing, as in a fresh build output.
-        /// </summary>
-        [ModuleInitializer]
-        public static void Create()
-        {
-            Directory.CreateDirectory(Path.Combine(Utils.Tools.getBasePath(), Utils.Constants.FolderSqlite));
-        }
-    }
-
     /// <summary>
     /// Rows of the tables only the raw SQL of the app reads (TEST_COVID_TIPOS), and NULL cells the
     /// EF entities cannot leave out.

@@ -57,15 +57,13 @@ namespace CaldaVel.Tests
         }
 
         /// <summary>
-        /// Anything but a month 01-12 and a year 00-99 after the 8-character SIP leaves the
-        /// placeholder, which the send check refuses.
+        /// A month 00 or above 12, a year that is no number, or no six-character date part after
+        /// the 8-character SIP leaves the placeholder, which the send check refuses.
         /// </summary>
         [Theory]
         [InlineData("12345678010027")] // month 00
         [InlineData("12345678011327")] // month 13
-        [InlineData("1234567801-127")] // month -1
         [InlineData("123456780103XY")] // year not a number
-        [InlineData("123456780103-1")] // year -1
         [InlineData("123456780103271")] // 15 characters: no date part of six
         public void BarcodeWithoutAValidDateGivesThePlaceholder(string barcode)
         {

@@ -218,7 +218,7 @@ CREATE TABLE IF NOT EXISTS `PRODUCTOS_CAMBIOS_PRECIO` (
   `codProducto` varchar(255) NOT NULL,
   `cambiosPrecioPVPIva` decimal(10,2),
   `cambiosPrecioFechaCambio` datetime NOT NULL,
-  PRIMARY KEY (`codProducto`)
+  PRIMARY KEY (`codProducto`, `cambiosPrecioFechaCambio`)
 ) DEFAULT CHARSET=utf8mb4;
 
 CREATE TABLE IF NOT EXISTS `_COFAWIN_NOMENCLATOR` (
