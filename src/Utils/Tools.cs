@@ -533,11 +533,28 @@ namespace CaldaVel.Utils
         }
 
         /// <summary>
+        /// Runs one copy of central rows into the local tables; false, and logged, when it fails.
+        /// </summary>
+        private static bool trySync(Action copy)
+        {
+            try
+            {
+                copy();
+                return true;
+            }
+            catch (Exception ex)
+            {
+                Logger.Log(ex);
+                return false;
+            }
+        }
+
+        /// <summary>
         /// Copies the pharmacy's central questions and incidents into the local history.
         /// </summary>
         public static bool ConsultasSync()
         {
-            try
+            return trySync(() =>
             {
                 string farmacia = getFarmacia();
                 List<CONSULTAS_DUDAS> central;
@@ -568,18 +585,12 @@ namespace CaldaVel.Utils
                     }
                     db.SaveChanges();
                 }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Logger.Log(ex);
-                return false;
-            }
+            });
         }
 
         public static bool DispensacionesSync()
         {
-            try
+            return trySync(() =>
             {
                 string farmacia = getFarmacia();
                 List<CONSULTAS_DISPENSACION> central;
@@ -611,13 +622,7 @@ namespace CaldaVel.Utils
                     }
                     db.SaveChanges();
                 }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Logger.Log(ex);
-                return false;
-            }
+            });
         }
 
         private static int farmaciaNumber()
@@ -630,7 +635,7 @@ namespace CaldaVel.Utils
         /// </summary>
         public static bool PeticionesSync()
         {
-            try
+            return trySync(() =>
             {
                 int farmacia = farmaciaNumber();
                 List<PETICIONES_CABECERA> central;
@@ -653,13 +658,7 @@ namespace CaldaVel.Utils
                     }
                     db.SaveChanges();
                 }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Logger.Log(ex);
-                return false;
-            }
+            });
         }
 
         /// <summary>
@@ -668,7 +667,7 @@ namespace CaldaVel.Utils
         /// </summary>
         public static bool PeticionesLineasSync()
         {
-            try
+            return trySync(() =>
             {
                 int farmacia = farmaciaNumber();
                 List<PETICIONES_LINEAS> lineas = new List<PETICIONES_LINEAS>();
@@ -693,13 +692,7 @@ namespace CaldaVel.Utils
                     }
                     db.SaveChanges();
                 }
-                return true;
-            }
-            catch (Exception ex)
-            {
-                Logger.Log(ex);
-                return false;
-            }
+            });
         }
         #endregion
 
