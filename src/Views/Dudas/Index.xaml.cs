@@ -28,7 +28,7 @@ namespace CaldaVel.Views.Dudas
 
         private void btnPregunas_Click(object sender, RoutedEventArgs e)
         {
-            // The host window must be CaldaVel.Main. The cast throws otherwise, and GetWindow
+            // The host window must be CaldaVel.Views.Main. The cast throws otherwise, and GetWindow
             // returns null before this control is attached to a window.
             CaldaVel.Views.Main myVentana = (CaldaVel.Views.Main)Window.GetWindow(this);
             myVentana.totalWindow();
