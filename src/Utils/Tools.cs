@@ -222,17 +222,8 @@ namespace CaldaVel.Utils
             {
                 other.isLoggued = false;
             }
-            L_USUARIOS local = db.L_USUARIOS.Find(user.idContactoNavision);
-            if (local == null)
-            {
-                db.L_USUARIOS.Add(user);
-                local = user;
-            }
-            else if (local != user)
-            {
-                db.Entry(local).CurrentValues.SetValues(user);
-            }
-            local.isLoggued = true;
+            user.isLoggued = true;
+            upsert(db, db.L_USUARIOS, user, user.idContactoNavision);
             db.SaveChanges();
         }
 
@@ -517,7 +508,7 @@ namespace CaldaVel.Utils
         }
 
         /// <summary>
-        /// Adds each row to the local set, or refreshes the local row with the same key.
+        /// Adds the row to the local set, or refreshes the local row with the same key from it.
         /// </summary>
         private static void upsert<T>(COFALOCALEntities db, DbSet<T> set, T row, params object[] key) where T : class
         {
