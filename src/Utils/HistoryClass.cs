@@ -51,9 +51,8 @@ namespace CaldaVel.Utils
             this.shortSIP = Tools.ToShort(data.sip, 16);
             this.codigoProducto = data.codigoProducto;
             this.comprobadaDispensacion = data.comprobadaDispensacion ? "Sí" : "No";
-            // Uses the 12-hour hh format with no AM/PM, unlike the 24-hour HH format of fecha; a
-            // missing dispensing time gives an empty string.
-            this.fechaHoraDispensacion = data.fechaHoraDispensacion != null ? data.fechaHoraDispensacion.Value.ToString("dd/MM/yyyy hh:mm") : string.Empty;
+            // A missing dispensing time gives an empty string.
+            this.fechaHoraDispensacion = data.fechaHoraDispensacion != null ? data.fechaHoraDispensacion.Value.ToString("dd/MM/yyyy HH:mm") : string.Empty;
             this.sip = data.sip;
         }
 

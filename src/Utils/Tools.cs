@@ -279,8 +279,24 @@ namespace CaldaVel.Utils
             return user == null || user.idFarmaciaUser == null ? "" : user.idFarmaciaUser;
         }
 
+        /// <summary>
+        /// The local request products, first refreshed from the central ones when the central
+        /// database answers, so the history dialog finds a product added after the first sync.
+        /// </summary>
         public static List<L_PETICIONES_PRODUCTOS> getProducts()
         {
+            if (OKConnection())
+            {
+                trySync(() =>
+                {
+                    using (var dbP = new syvodex_web_prodEntities())
+                    using (var db = new COFALOCALEntities())
+                    {
+                        upsertProducts(db, dbP.PETICIONES_PRODUCTOS.ToList());
+                        db.SaveChanges();
+                    }
+                });
+            }
             using (var db = new COFALOCALEntities())
             {
                 return db.L_PETICIONES_PRODUCTOS.ToList();
@@ -523,6 +539,14 @@ namespace CaldaVel.Utils
             }
         }
 
+        private static void upsertProducts(COFALOCALEntities db, List<PETICIONES_PRODUCTOS> productos)
+        {
+            foreach (PETICIONES_PRODUCTOS p in productos)
+            {
+                upsert(db, db.L_PETICIONES_PRODUCTOS, new L_PETICIONES_PRODUCTOS { id = p.id, numArticulo = p.numArticulo, desc = p.desc }, (long)p.id);
+            }
+        }
+
         /// <summary>
         /// Runs one copy of central rows into the local tables; false, and logged, when it fails.
         /// </summary>
@@ -673,10 +697,7 @@ namespace CaldaVel.Utils
                 }
                 using (var db = new COFALOCALEntities())
                 {
-                    foreach (PETICIONES_PRODUCTOS p in productos)
-                    {
-                        upsert(db, db.L_PETICIONES_PRODUCTOS, new L_PETICIONES_PRODUCTOS { id = p.id, numArticulo = p.numArticulo, desc = p.desc }, (long)p.id);
-                    }
+                    upsertProducts(db, productos);
                     foreach (PETICIONES_LINEAS l in lineas)
                     {
                         upsert(db, db.L_PETICIONES_LINEAS, new L_PETICIONES_LINEAS { idPeticion = l.idPeticion, idProducto = l.idProducto, cantidad = l.cantidad }, (long)l.idPeticion, (long)l.idProducto);

@@ -51,6 +51,20 @@ namespace CaldaVel.Views
                     Tools.sendMyVersion(Convert.ToInt32(userLogged.idContactoNavision));
                 }
                 UiUpdate();
+
+                //Notificaciones toast de los cambios de productos posteriores a la fecha de corte
+                DateTime Fecha_corte_Toast = NomenclatorBL.Fecha_corte_Toast();
+                HISTORIAL_CAMBIOS_PRODUCTOS HistorialCambiosProductos = NomenclatorBL.GetUltimoCambio();
+                if (HistorialCambiosProductos != null)
+                {
+                    if (HistorialCambiosProductos.fecha != null)
+                    {
+                        if (Fecha_corte_Toast < HistorialCambiosProductos.fecha)
+                        {
+                            NomenclatorBL.GetToastNotifications(Fecha_corte_Toast);
+                        }
+                    }
+                }
             }
 
             this.Title = Software.NameProduct + " v" + Software.Version;
@@ -69,19 +83,6 @@ namespace CaldaVel.Views
 
 
 
-            //Notificaciones toast de los cambios de productos posteriores a la fecha de corte
-            DateTime Fecha_corte_Toast = NomenclatorBL.Fecha_corte_Toast();
-            HISTORIAL_CAMBIOS_PRODUCTOS HistorialCambiosProductos = NomenclatorBL.GetUltimoCambio();
-            if (HistorialCambiosProductos != null)
-            {
-                if (HistorialCambiosProductos.fecha != null)
-                {
-                    if (Fecha_corte_Toast < HistorialCambiosProductos.fecha)
-                    {
-                        NomenclatorBL.GetToastNotifications(Fecha_corte_Toast);
-                    }
-                }
-            }
 
 
         }

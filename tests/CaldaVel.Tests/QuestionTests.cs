@@ -133,7 +133,7 @@ namespace CaldaVel.Tests
             }
             HistoryClass row = Assert.Single(HistoryClass.getListHistoryClass(Constants.TipoMailDispensacion));
             Assert.Equal("Sí", row.comprobadaDispensacion);
-            Assert.Equal("05/03/2026 04:30", row.fechaHoraDispensacion);
+            Assert.Equal("05/03/2026 16:30", row.fechaHoraDispensacion);
             Assert.Equal("1234567890123456...", row.shortSIP);
             Assert.Equal("Sí", row.enviado);
         }

@@ -100,6 +100,10 @@ namespace CaldaVel.Tests
             L_PETICIONES_LINEAS linea = Assert.Single(lineas);
             Assert.Equal("A-10 - Mascarillas", productos.SingleOrDefault(x => x.id == linea.idProducto).numArticulo + " - " + productos.SingleOrDefault(x => x.id == linea.idProducto).desc);
             Assert.Empty(new COFALOCALEntities().L_PETICIONES_LINEAS.Where(x => x.idPeticion == 2).ToList());
+
+            // A product added centrally after the first sync, then ordered: the dialog still finds it.
+            TestData.Central(new PETICIONES_PRODUCTOS { id = 13, numArticulo = "A-13", desc = "Geles" });
+            Assert.Equal("Geles", Tools.getProducts().SingleOrDefault(x => x.id == 13).desc);
         }
     }
 }

@@ -1,7 +1,10 @@
 using CaldaVel.Models.local;
 using CaldaVel.Models.prod;
 using CaldaVel.Utils;
+using MySql.Data.MySqlClient;
+using System.Configuration;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -34,6 +37,16 @@ namespace CaldaVel.Tests
 
             Assert.Equal(1.2f, newVersion.Version);
             Assert.Equal("http://127.0.0.1/CaldaVel_1,2.exe", newVersion.link);
+        }
+
+        [Fact]
+        public void ANewCentralDatabaseHoldsThisReleaseSoNoUpdateIsOffered()
+        {
+            using (var connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["syvodex_web_pro"].ConnectionString))
+            {
+                new MySqlScript(connection, File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "syvodex_web_pro.sql"))).Execute();
+            }
+            Assert.Null(Updater.NewVersionForMe(Updater.IsTester()));
         }
 
         [Fact]

@@ -1,7 +1,8 @@
 -- Schema of the central MariaDB/MySQL database syvodex_web_pro: every table the client reads or
 -- writes. The EF tables (24 entity sets of Models/prod/prodModel.*) have the columns that model
 -- maps; TEST_COVID and TEST_COVID_TIPOS are read and written by raw SQL in
--- Models/Query/MySQLConnectionByQuery.cs. No data.
+-- Models/Query/MySQLConnectionByQuery.cs. The only data is the release this build is
+-- (Resources/Software.resx, Version), which the main window's update check reads.
 
 CREATE TABLE IF NOT EXISTS `ALMACENES` (
   `idAlmacen` int NOT NULL,
@@ -159,6 +160,7 @@ CREATE TABLE IF NOT EXISTS `_COFAWIN` (
   `testMode` bool,
   PRIMARY KEY (`id`)
 ) DEFAULT CHARSET=utf8mb4;
+INSERT IGNORE INTO `_COFAWIN` (`id`, `Version`, `testMode`) VALUES (1, 1.0, 0);
 
 CREATE TABLE IF NOT EXISTS `CATEGORIAS_PRODUCTOS` (
   `idCategoria` int NOT NULL,

@@ -29,7 +29,7 @@ namespace CaldaVel.Views.Conexion
             Main mainWindow = ((Main)Window.GetWindow(this));
             mainWindow.totalWindow();
             // A fresh view on each click resets the form or reloads the history list.
-            mainWindow.changeScreen(new Dispensacion.Question(), null);
+            mainWindow.changeScreen(new Conexion.Question(), null);
             this.thisButtonActive(btConsulta);
             this.thisButtonInactive(btHistorial);
         }
