@@ -5,7 +5,6 @@ using System;
 using System.Data.Common;
 using System.Data.Entity.Core.Common;
 using System.Data.Entity.Core.Common.CommandTrees;
-using System.Data.Entity.Core.Metadata.Edm;
 using MySql.Data.MySqlClient;
 
 namespace MySql.Data.EntityFramework
@@ -42,27 +41,6 @@ namespace MySql.Data.EntityFramework
             if (commandTree == null) throw new ArgumentNullException(nameof(commandTree));
             MySqlCommand command = MySqlSqlGenerator.CreateCommand(commandTree);
             return CreateCommandDefinition(command);
-        }
-
-        protected override bool DbDatabaseExists(DbConnection connection, int? commandTimeout, StoreItemCollection storeItemCollection)
-        {
-            if (connection == null) throw new ArgumentNullException(nameof(connection));
-            if (connection.State == System.Data.ConnectionState.Open) return true;
-            // Opening the connection on its own database tells whether that database is there;
-            // MySQL answers error 1049 (unknown database) when it is not.
-            try
-            {
-                connection.Open();
-                return true;
-            }
-            catch (MySqlException ex) when (ex.Number == 1049)
-            {
-                return false;
-            }
-            finally
-            {
-                connection.Close();
-            }
         }
     }
 }

@@ -69,9 +69,8 @@ namespace CaldaVel.Tests
 
             using (var ctx = new syvodex_web_prodEntities())
             {
-                PETICIONES_CABECERA central = ctx.PETICIONES_CABECERA.Include("PETICIONES_LINEAS").Single();
-                Assert.True(central.isSended);
-                Assert.Equal(3, central.PETICIONES_LINEAS.Single(x => x.idProducto == 10).cantidad);
+                Assert.True(ctx.PETICIONES_CABECERA.Single().isSended);
+                Assert.Equal(3, ctx.PETICIONES_LINEAS.Single(x => x.idProducto == 10).cantidad);
             }
             HistoryClassPeticiones row = Assert.Single(HistoryClassPeticiones.getListHistoryClassPeticiones());
             Assert.Equal("7001_1", row.sidPeticion);
