@@ -62,7 +62,7 @@ namespace CaldaVel.Utils
         /// </summary>
         public static List<HistoryClass> getListHistoryClass(int tipo)
         {
-            Models.local.COFALOCALEntities dbl = new Models.local.COFALOCALEntities();
+            using Models.local.COFALOCALEntities dbl = new Models.local.COFALOCALEntities();
             List<HistoryClass> aux = new List<HistoryClass>();
             try
             {

@@ -40,7 +40,7 @@ namespace CaldaVel.Utils
         {
             // The whole table is loaded and then sorted in memory, newest first. On error an empty
             // list is returned and the exception logged.
-            Models.local.COFALOCALEntities dbl = new Models.local.COFALOCALEntities();
+            using Models.local.COFALOCALEntities dbl = new Models.local.COFALOCALEntities();
             List<HistoryClassPeticiones> aux = new List<HistoryClassPeticiones>();
             try
             {

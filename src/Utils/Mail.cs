@@ -13,7 +13,7 @@ namespace CaldaVel.Utils
     public static class Mail
     {
         /// <summary>
-        /// The to list is not read here; the message goes only to the fixed recipient added below.
+        /// The message goes to every address of the to list.
         /// Returns false and logs when creating, authenticating or sending throws.
         /// </summary>
         public static bool createMailSend2010(string subject, string body, List<String> to)
@@ -38,9 +38,7 @@ namespace CaldaVel.Utils
                 // format.
                 email.Subject = subject + " - " + DateTime.Now.Date.ToShortDateString();
                 email.Body = body;
-                List<string> test = new List<string>();
-                test.Add("developer@vendor.example");
-                email.ToRecipients.AddRange(test);
+                email.ToRecipients.AddRange(to);
                 email.Send();
             }
             catch (Exception ex)
@@ -53,12 +51,12 @@ namespace CaldaVel.Utils
 
         /// <summary>
         /// Sends one separate message per non-empty address. Returns false for an empty subject or
-        /// body, or a null or empty list. The result comes only from the last address attempted, so
-        /// an earlier failure can be hidden by a later success.
+        /// body, or a null or empty list, and when any address attempted fails.
         /// </summary>
         public static bool createMailSend2003(string subject, string body, List<String> to)
         {
             bool sent = false;
+            bool failed = false;
             if (!string.IsNullOrEmpty(subject) && !string.IsNullOrEmpty(body) && to != null && to.Count > 0)
             {
 
@@ -67,12 +65,13 @@ namespace CaldaVel.Utils
                     if (!string.IsNullOrEmpty(mail))
                     {
                         sent = SendMailExchange2003(Tools.toUTF8(subject), body, mail);
+                        failed |= !sent;
 
                     }
 
                 }
             }
-            return sent;
+            return sent && !failed;
         }
         /// <summary>
         /// Submits one message by WebDAV PUT to the mailbox's submission URI. Returns true only
@@ -93,7 +92,7 @@ namespace CaldaVel.Utils
 
                 //Crear la URI del buzón de correo de Exchange 
 
-                tUri = new Uri("http://" + tMyExchangeServer + "/Exchange/" + tMyMailboxName + "/" + "%23%23" + "DavMailSubmissionURI" + "%23%23" + "/");
+                tUri = new Uri("https://" + tMyExchangeServer + "/Exchange/" + tMyMailboxName + "/" + "%23%23" + "DavMailSubmissionURI" + "%23%23" + "/");
                 //Crear el objeto HttpWebRequest 
                 HttpWebRequest tMyHttpWebRequest = (HttpWebRequest)WebRequest.Create(tUri);
                 // Crear el mensaje de texto 
@@ -103,9 +102,8 @@ namespace CaldaVel.Utils
                                         "\nDate: " + DateTime.Now.ToString() +
                                         "\nX-Mailer: My DAV mailer" +
                                         "\nMIME-Version: 1.0" +
-                                        "\nContent-Type: text/html;" +
-                                        "\nCharset = \"utf-8\"" +
-                                        "\nContent-Transfer-Encoding: 7bit" +
+                                        "\nContent-Type: text/html; charset=\"utf-8\"" +
+                                        "\nContent-Transfer-Encoding: 8bit" +
                                         "\n\n" + tMyMessageBody;
                 //Definir las credenciales necesarias 
                 NetworkCredential tMyCredential = new NetworkCredential(MailProperties2003.smtpAccount, MailProperties2003.smtpPassword);
@@ -131,9 +129,10 @@ namespace CaldaVel.Utils
                 // ContentLength must be the byte count, or the server will see a truncated body.
                 byte[] tMyBytesMessage = tMyUTF8.GetBytes(tMyEmailMessage_1); //solucion acentos
                 tMyHttpWebRequest.ContentLength = tMyBytesMessage.Length;
-                Stream tMyStream = tMyHttpWebRequest.GetRequestStream();
-                tMyStream.Write(tMyBytesMessage, 0, tMyBytesMessage.Length);
-                tMyStream.Close();
+                using (Stream tMyStream = tMyHttpWebRequest.GetRequestStream())
+                {
+                    tMyStream.Write(tMyBytesMessage, 0, tMyBytesMessage.Length);
+                }
                 //Esperar la respuesta del servitor y obtenerla
                 HttpWebResponse tMyHttpWebResponse = (HttpWebResponse)tMyHttpWebRequest.GetResponse();
                 string tStatusCode = Convert.ToString((int)tMyHttpWebResponse.StatusCode);
@@ -152,6 +151,7 @@ namespace CaldaVel.Utils
             }
             catch (Exception ex)
             {
+                (ex as WebException)?.Response?.Close();
                 Logger.Log(ex);
                 return false;
             }
@@ -179,7 +179,11 @@ namespace CaldaVel.Utils
                     UseDefaultCredentials = false,
                     Credentials = new NetworkCredential(MailPropertiesNew.smtpFrom, MailPropertiesNew.smtpPassword),
                 };
-                smtp.Send(correo);
+                using (correo)
+                using (smtp)
+                {
+                    smtp.Send(correo);
+                }
             }
             catch (Exception ex)
             {

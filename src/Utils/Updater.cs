@@ -3,6 +3,7 @@ using CaldaVel.Models.Query;
 using CaldaVel.Resources;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 
 namespace CaldaVel.Utils
@@ -17,9 +18,8 @@ namespace CaldaVel.Utils
 
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
-                // This sorts on the flag itself, so any test-mode row comes first, not necessarily
-                // the newest test build.
-                lastcofa = entities.C_COFAWIN.OrderByDescending(x => x.testMode == true).FirstOrDefault();
+                // Test-mode rows come first, the newest (highest id) of them first.
+                lastcofa = entities.C_COFAWIN.OrderByDescending(x => x.testMode == true).ThenByDescending(x => x.id).FirstOrDefault();
             }
 
             return lastcofa;
@@ -58,9 +58,8 @@ namespace CaldaVel.Utils
         public static float getThisVersion()
         {
 
-            // The dot is swapped for a comma before parsing with the current culture, so "2.5"
-            // becomes "2,5" and parses as 2.5 only where the comma is the decimal separator.
-            return float.Parse(Software.Version.Replace(".", ","));
+            // The version is written with a dot, so "2.5" parses as 2.5 whatever the culture.
+            return float.Parse(Software.Version, CultureInfo.InvariantCulture);
         }
 
         public static bool NeedUpdateSoftwareSyvodex()
@@ -81,7 +80,7 @@ namespace CaldaVel.Utils
             else
             {
                 C_COFAWIN cofav = getLastVersionSyvodex(true);
-                if (cofav.Version > Updater.getThisVersion())
+                if (cofav != null && cofav.Version > Updater.getThisVersion())
                 {
                     List<C_COFAWIN_TESTERS> testers = new List<C_COFAWIN_TESTERS>();
                     testers = GetTesters();

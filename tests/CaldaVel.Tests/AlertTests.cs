@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Security;
+using System.Net.Sockets;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -41,7 +43,7 @@ namespace CaldaVel.Tests
                 var alert = Assert.Single(exchange.Received(text));
                 Assert.Equal(("POST", "/EWS/Exchange.asmx"), (alert.Method, alert.Url));
                 Assert.Matches("<t:Subject>" + Software.NameProduct + " [^<]*Ana Colegiada - ", alert.Body);
-                Assert.Contains("<t:EmailAddress>developer@vendor.example</t:EmailAddress>", alert.Body);
+                Assert.Contains("<t:EmailAddress>alertas@notificaciones.example</t:EmailAddress>", alert.Body);
             }
             Assert.Contains("] -> " + text, TodaysLog());
         }
@@ -94,19 +96,20 @@ namespace CaldaVel.Tests
         }
 
         /// <summary>
-        /// Exchange on 127.0.0.1:8025, as MailProperties and MailProperties2003 name it: records each
-        /// request and answers with the status the test gives for its path.
+        /// Exchange on https://127.0.0.1:8025, as MailProperties and MailProperties2003 name it, with
+        /// the SMTP stand-in's certificate: records each request and answers with the status the
+        /// test gives for its path.
         /// </summary>
         private sealed class FakeExchange : IDisposable
         {
-            private readonly HttpListener listener = new HttpListener();
+            private readonly TcpListener listener = new TcpListener(IPAddress.Loopback, 8025);
+            private readonly X509Certificate2 certificate = X509Certificate2.CreateFromPemFile("/tmp/caldavel-mail.crt", "/tmp/caldavel-mail.key");
             private readonly List<(string Method, string Url, string Body)> requests = new List<(string, string, string)>();
             private readonly Func<string, int> status;
 
             public FakeExchange(Func<string, int> status)
             {
                 this.status = status;
-                listener.Prefixes.Add("http://127.0.0.1:8025/");
                 listener.Start();
                 Task.Run(Serve);
             }
@@ -123,28 +126,48 @@ namespace CaldaVel.Tests
             {
                 while (true)
                 {
-                    HttpListenerContext context;
+                    TcpClient client;
                     try
                     {
-                        context = await listener.GetContextAsync();
+                        client = await listener.AcceptTcpClientAsync();
                     }
                     catch (Exception)
                     {
                         return;
                     }
-                    string body = new StreamReader(context.Request.InputStream, Encoding.UTF8).ReadToEnd();
-                    lock (requests)
+                    try
                     {
-                        requests.Add((context.Request.HttpMethod, context.Request.RawUrl, body));
+                        using (client)
+                        using (var tls = new SslStream(client.GetStream()))
+                        {
+                            tls.AuthenticateAsServer(certificate);
+                            var head = new List<byte>();
+                            while (!Encoding.ASCII.GetString(head.ToArray()).EndsWith("\r\n\r\n"))
+                            {
+                                int b = tls.ReadByte();
+                                head.Add(b < 0 ? throw new EndOfStreamException() : (byte)b);
+                            }
+                            string[] lines = Encoding.ASCII.GetString(head.ToArray()).Split("\r\n");
+                            string[] start = lines[0].Split(' ');
+                            byte[] body = new byte[lines.Where(x => x.StartsWith("Content-Length:", StringComparison.OrdinalIgnoreCase)).Select(x => int.Parse(x.Substring(15))).Single()];
+                            tls.ReadExactly(body);
+                            lock (requests)
+                            {
+                                requests.Add((start[0], start[1], Encoding.UTF8.GetString(body)));
+                            }
+                            tls.Write(Encoding.ASCII.GetBytes("HTTP/1.1 " + status(start[1]) + " X\r\nContent-Length: 0\r\nConnection: close\r\n\r\n"));
+                        }
                     }
-                    context.Response.StatusCode = status(context.Request.RawUrl);
-                    context.Response.Close();
+                    catch (Exception)
+                    {
+                        // A client that gives up the handshake or the request gets no answer.
+                    }
                 }
             }
 
             public void Dispose()
             {
-                listener.Close();
+                listener.Stop();
             }
         }
     }

@@ -37,6 +37,9 @@ namespace CaldaVel.Tests
 
             Assert.Equal(1.2f, newVersion.Version);
             Assert.Equal("http://127.0.0.1/CaldaVel_1,2.exe", newVersion.link);
+            // The running version "1.0" reads as 1.0 where the decimal separator is a dot too.
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            Assert.Equal(1.2f, Updater.NewVersionForMe(Updater.IsTester()).Version);
         }
 
         [Fact]
@@ -47,6 +50,8 @@ namespace CaldaVel.Tests
                 new MySqlScript(connection, File.ReadAllText(Path.Combine(System.AppContext.BaseDirectory, "syvodex_web_pro.sql"))).Execute();
             }
             Assert.Null(Updater.NewVersionForMe(Updater.IsTester()));
+            // With no test build at all, no update is needed either.
+            Assert.False(Updater.NeedUpdateSoftwareSyvodex());
         }
 
         [Fact]

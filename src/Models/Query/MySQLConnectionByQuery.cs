@@ -436,6 +436,7 @@ namespace CaldaVel.Models.Query {
             }
             catch (Exception ex)
             {
+                myConn.Close();
                 string error = ex.Message;
             }
             return _res;
