@@ -231,12 +231,12 @@ namespace CaldaVel.BL
             {
                 var sql = "SELECT * ";
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
-                sql += " WHERE Id IN";
+                sql += " WHERE (codesp, fecha) IN";
                 sql += "(";
-                sql += "SELECT id";
+                sql += "SELECT codesp, MAX(fecha)";
                 sql += " FROM HISTORIAL_CAMBIOS_PRODUCTOS";
                 // Rows whose cambios text is two characters or shorter, such as an empty JSON
-                // object, are left out. Grouping by codesp leaves one row per product.
+                // object, are left out. Grouping by codesp leaves the newest row of each product.
                 sql += " WHERE LENGTH(cambios) > 2 AND fecha >= @fechaCorte";
                 sql += " GROUP BY codesp";
                 sql += ")";
@@ -957,13 +957,13 @@ namespace CaldaVel.BL
                         // The lookup is case-sensitive and needs the exact key
                         // "preciofacturacion". Without it the old price becomes an empty string.
                         KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                        classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo.ToString() : "";
+                        classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     }
                 }
                 else
                 {
                     KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                    classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo.ToString() : "";
+                    classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     // This writes back to the DTO, replacing the shown last price with the old
                     // value from the change JSON.
                     item.colUltimoPrecio = classJSON.antiguo;

@@ -107,11 +107,10 @@ namespace CaldaVel.DTO
             this.tipoRojo = false;
             this.colInfo = string.Empty;
 
-            // Assumes a history entry with this product's codesp exists; if the list is non-empty
-            // but has none, FirstOrDefault returns null and the next line throws.
-            if (Cambios_este_item != null && Cambios_este_item.Count > 0)
+            // The product's own history entry, if the list holds one.
+            var item2 = Cambios_este_item != null ? Cambios_este_item.Where(x => x.codesp.Equals(item.codesp)).FirstOrDefault() : null;
+            if (item2 != null)
             {
-                var item2 = Cambios_este_item.Where(x => x.codesp.Equals(item.codesp)).FirstOrDefault();
                 this.cambio = item2.cambios;
                 this.fechaCambio = item2.fecha;
                 this.esNuevo = item2.esnuevo;

@@ -61,6 +61,9 @@ namespace CaldaVel.Tests
             Assert.Equal("Producto nuevo en el nomenclátor", rows[1].cambio);
             Assert.Equal(("", "15,00", upcoming.ToString("dd/MM/yyyy")), (rows[2].cambio, rows[2].colPrecioNuevo, rows[2].colFechaNuevoCambio));
             Assert.Equal(2, NomenclatorBL.LIST_PRODUCTOS_CAMBIOS_PRECIOs.Count(x => x.codProducto == "700003"));
+            // Of a product's several changes, the newest is the one shown.
+            TestData.Central(Change(5, "700001", 0.5, "{\"situacion\":{\"nuevo\":\"S\",\"antiguo\":\"B\"}}"));
+            Assert.Equal("Situación ha cambiado a S", new NomenclatorBL().GetNomenclatorTableDTO_Cambios()[0].cambio);
         }
 
         /// <summary>
@@ -90,6 +93,10 @@ namespace CaldaVel.Tests
             string json = "{\"Situacion\":{\"nuevo\":\"\",\"antiguo\":\"A\"},\"PVPIVA\":{\"nuevo\":\"3.00\",\"antiguo\":\"2.00\"},\"Visado\":{\"nuevo\":null,\"antiguo\":\"S\"}}";
             Assert.Equal(string.Join(Environment.NewLine, "", "Ya no hay Situación", "PVP con IVA ha cambiado a 3.00", "Ya no hay visado"), Text(false, json));
             Assert.Equal("Es un producto nuevo", Text(true, json));
+            // A billing price change with no old value still translates.
+            var sinAntiguo = new NomenclatorTableDTO(new Models.DTOs.PRODUCTOS { preciofacturacion = 14.00m }, "", null) { cambio = "{\"preciofacturacion\":{\"nuevo\":\"14.00\",\"antiguo\":null}}" };
+            new NomenclatorBL().TranslatorJSON(new List<NomenclatorTableDTO> { sinAntiguo });
+            Assert.Equal("preciofacturacion ha cambiado a 14.00", sinAntiguo.cambio);
         }
 
         /// <summary>

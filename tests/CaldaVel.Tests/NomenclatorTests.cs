@@ -52,6 +52,8 @@ namespace CaldaVel.Tests
             Assert.Equal(256, list[0].problemasSuministro.Length);
             Assert.Equal(new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).ToString("dd/MM/yyyy"), list[1].colUltimaFechaCambio);
             Assert.Equal(("700001", 2.75m, upcoming), (cambio.codProducto, cambio.cambiosPrecioPVPIva, cambio.cambiosPrecioFechaCambio));
+            // A history holding only other products' changes leaves the row without one.
+            Assert.Equal("", new NomenclatorTableDTO(productos[0], selected, new List<Prod.HISTORIAL_CAMBIOS_PRODUCTOS> { new Prod.HISTORIAL_CAMBIOS_PRODUCTOS { codesp = "700003", cambios = "{}" } }).cambio);
         }
 
         /// <summary>

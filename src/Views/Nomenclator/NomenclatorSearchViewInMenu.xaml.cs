@@ -173,7 +173,7 @@ namespace CaldaVel.Views.Nomenclator
 
             if (tbSituation != null && !string.IsNullOrEmpty(tbSituation.Text))
             {
-                list = list.Where(x => x.Producto.situacion.ToUpper().Contains(tbSituation.Text.ToUpper())).ToList();
+                list = list.Where(x => x.Producto.situacion != null && x.Producto.situacion.ToUpper().Contains(tbSituation.Text.ToUpper())).ToList();
             }
 
             return list;
@@ -545,10 +545,9 @@ namespace CaldaVel.Views.Nomenclator
                     var colUltimaFechaCambio_dt = (list[i].Producto.fecha_preciofacturacion.HasValue ? list[i].Producto.fecha_preciofacturacion.Value : defaultDate);
                     var colUltimaFechaCambio_txt = (colUltimaFechaCambio_dt).ToString("dd/MM/yyyy");
 
-                    // Unlike the per-category column above, this uses an empty string for a
-                    // missing price. It is written to the column only when the product has price
-                    // changes.
-                    var colPrecioFacturacion_txt = (list[i].Producto.preciofacturacion.HasValue ? list[i].Producto.preciofacturacion.Value.ToString() : "");
+                    // The price the category shows in this column; the last price is compared
+                    // with it.
+                    var colPrecioFacturacion_txt = list[i].colPrecioFacturacion;
                     var colUltimoPrecio_txt = "";
 
                     var colPrecioNuevo_dt = defaultDate;
@@ -674,7 +673,7 @@ namespace CaldaVel.Views.Nomenclator
 
                     // Red applies unless the product is in situation "A" with distribution "S".
                     // Four categories are exempt from this rule.
-                    if (!list[i].Producto.situacion.Equals("A") || !list[i].Producto.distribucioncomercial.Equals("S"))
+                    if (!situacion.Equals("A") || !distribucioncomercial.Equals("S"))
                     {
                         if (
                             !selectedItem.Equals("Vacunas hipoalergénicas") &&

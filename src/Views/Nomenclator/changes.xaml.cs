@@ -89,14 +89,13 @@ namespace CaldaVel.Views.Nomenclator
                 }
             }
 
-            // The code-PF box is matched against descripcionpf, not the codpresfarma column it
-            // sits above.
+            // The code-PF box is matched against the codpresfarma column it sits above.
             if (this.tbCodePF != null)
             {
                 if (!String.IsNullOrEmpty(this.tbCodePF.Text))
                 {
                     list = list.Where(x => {
-                        return x.Producto.descripcionpf.ToUpper().Contains(this.tbCodePF.Text.ToUpper());
+                        return x.Producto.codpresfarma.ToUpper().Contains(this.tbCodePF.Text.ToUpper());
                     }).ToList();
                 }
             }
