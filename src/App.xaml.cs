@@ -40,7 +40,7 @@ namespace CaldaVel
       };
       trayIcon.DoubleClick += _notifyIcon_DoubleClick;
       // MouseDown fires for every button. A right single-click opens the menu, and any other press
-      // toggles the main view.
+      // toggles the main view, but for the second press of a double click, which only shows it.
       trayIcon.MouseDown += _notifyIcon_RightClick;
     }
 
@@ -92,7 +92,10 @@ namespace CaldaVel
       }
       if (isOpen)
       {
-        cerrarVentana(null, null);
+        if (e.Clicks == 1)
+        {
+          cerrarVentana(null, null);
+        }
         return;
       }
       abrirVentana(null, null);

@@ -68,21 +68,21 @@ namespace CaldaVel
         private bool doLogin()
         {
             bool loginOK = false;
-            var syvodexEntityLocal = new COFALOCALEntities();
+            using var syvodexEntityLocal = new COFALOCALEntities();
             bool noInternet = false;
             try
             {
                 int userID = 0;
+                string pass = "";
                 this.Dispatcher.Invoke(
                     () =>
                     {
                         userID = Parse.parseInt(tbUser.Text);
-
+                        // Passwords are compared in encrypted form, in both the central and the local
+                        // lookups.
+                        pass = Tools.Encrypt(passwordBox.Password);
                     }
                );
-                // Passwords are compared in encrypted form, in both the central and the local
-                // lookups.
-                string pass = Tools.Encrypt(passwordBox.Password);
                 Models.prod.CONTACTOS_NAVISION loginUsr = null;
                 try
                 {

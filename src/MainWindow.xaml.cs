@@ -42,7 +42,7 @@ namespace CaldaVel
                 Tools.SetDirectory();
                 if (Tools.OKConnection())
                 {
-                    var syvodexEntityLocal = new COFALOCALEntities();
+                    using var syvodexEntityLocal = new COFALOCALEntities();
                     // A local row flagged isLoggued is a remembered sign-in, and the first one
                     // found is used.
                     var usuario = syvodexEntityLocal.L_USUARIOS.Where(x => x.isLoggued == true).FirstOrDefault();

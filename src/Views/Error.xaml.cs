@@ -1,5 +1,6 @@
 using CaldaVel.Utils;
 using System.Diagnostics;
+using System.Linq;
 using System.Windows;
 
 namespace CaldaVel.Views
@@ -24,6 +25,11 @@ namespace CaldaVel.Views
                 return;
             }
 
+            // The main window may still be open behind this one.
+            if (Application.Current.Windows.OfType<Main>().Any())
+            {
+                return;
+            }
             Main main = new Main();
             main.Show();
 

@@ -38,6 +38,12 @@ namespace CaldaVel.Views
 
         private double openHeight;
 
+        protected override void OnClosed(EventArgs e)
+        {
+            dbl.Dispose();
+            base.OnClosed(e);
+        }
+
         public Main()
         {
             InitializeComponent();
@@ -105,6 +111,8 @@ namespace CaldaVel.Views
             thisButtonInactive(btConexion);
             thisButtonInactive(btDispensacion);
             thisButtonInactive(btPeticiones);
+            thisButtonInactive(btNomenclator);
+            thisButtonInactive(btTestCovid);
         }
 
         public void totalWindow()
@@ -215,9 +223,12 @@ namespace CaldaVel.Views
 
         private void btExit_Click(object sender, RoutedEventArgs e)
         {
-            userLogged.isLoggued = false;
-            dbl.Entry(userLogged).State = EntityState.Modified;
-            dbl.SaveChanges();
+            if (userLogged != null)
+            {
+                userLogged.isLoggued = false;
+                dbl.Entry(userLogged).State = EntityState.Modified;
+                dbl.SaveChanges();
+            }
 
             Login login = new Login();
             login.Show();
