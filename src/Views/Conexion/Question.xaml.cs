@@ -115,8 +115,8 @@ namespace CaldaVel.Views.Conexion
 
         private void btnEnviar_Click(object sender, RoutedEventArgs e)
         {
-            // After a successful run the button is hidden and the close handler is added, so this
-            // guard only stops a second send while the content reads "Cerrar".
+            // After a run the button reads "Cerrar" and closes the view, so this guard stops a
+            // second send.
             if (!btnEnviar.Content.Equals("Cerrar"))
             {
                 Models.local.COFALOCALEntities dbl = new Models.local.COFALOCALEntities();
@@ -136,6 +136,8 @@ namespace CaldaVel.Views.Conexion
                 {
                     lbError.Content = "";
                     loadingImg.Visibility = Visibility.Visible;
+                    // No second click while the question is being saved.
+                    btnEnviar.IsEnabled = false;
                     BackgroundWorker BW = new BackgroundWorker();
                     BW.DoWork += new DoWorkEventHandler(
                            delegate (object o, DoWorkEventArgs args)
@@ -191,7 +193,7 @@ namespace CaldaVel.Views.Conexion
                                }
                            });
                     // Runs on the UI thread, so controls can be changed here. The success icon and
-                    // generated label appear and the button hides even when error holds a message.
+                    // generated label appear only when error holds no message.
                     BW.RunWorkerCompleted +=
                         new RunWorkerCompletedEventHandler(
                         delegate (object o, RunWorkerCompletedEventArgs args)
@@ -201,12 +203,17 @@ namespace CaldaVel.Views.Conexion
                             atError.Text = error;
                             loadingImg.Visibility = Visibility.Collapsed;
                             lbError.Visibility = Visibility.Visible;
-                            // Adds a second handler to the same button, which is hidden right
-                            // after; both handlers would fire on a later click.
+                            dbl.Dispose();
+                            // Adds a second handler to the same button, which now reads "Cerrar":
+                            // a later click closes the view.
+                            this.btnEnviar.Content = "Cerrar";
+                            this.btnEnviar.IsEnabled = true;
                             this.btnEnviar.Click += btnEnviar_ClickClose;
-                            this.lblGenerated.Visibility = Visibility.Visible;
-                            this.iconOK.Visibility = Visibility.Visible;
-                            this.btnEnviar.Visibility = Visibility.Collapsed;
+                            if (String.IsNullOrEmpty(error))
+                            {
+                                this.lblGenerated.Visibility = Visibility.Visible;
+                                this.iconOK.Visibility = Visibility.Visible;
+                            }
                         });
                     BW.RunWorkerAsync();
                 }

@@ -97,6 +97,8 @@ namespace CaldaVel.Views.Dispensacion
                 {
                     lbError.Content = "";
                     loadingImg.Visibility = Visibility.Visible;
+                    // No second click while the query is being saved.
+                    btnEnviar.IsEnabled = false;
                     BackgroundWorker sendQuestion = new BackgroundWorker();
                     // The central insert goes first. If it fails, the local row is still saved
                     // with isSended false, so the query is never lost locally.
@@ -149,7 +151,7 @@ namespace CaldaVel.Views.Dispensacion
 
                     // This runs back on the UI thread. The form switches to its finished state
                     // whether or not an error occurred, and the error label is shown even when
-                    // empty.
+                    // empty; the success icon and label only when it is.
                     sendQuestion.RunWorkerCompleted += (s, f) =>
                     {
                         loadingImg.Visibility = Visibility.Collapsed;
@@ -158,9 +160,15 @@ namespace CaldaVel.Views.Dispensacion
                         loadingImg.Visibility = Visibility.Collapsed;
                         lbError.Visibility = Visibility.Visible;
 
+                        dbl.Dispose();
                         // Adds a handler that closes this view and clears its host.
+                        btnEnviar.Content = "Cerrar";
+                        btnEnviar.IsEnabled = true;
                         btnEnviar.Click += new RoutedEventHandler(btnEnviar_ClickClose);
-                        lblGenerated.Visibility = Visibility.Visible; btnEnviar.Visibility = Visibility.Collapsed; iconOK.Visibility = Visibility.Visible;
+                        if (string.IsNullOrEmpty(error))
+                        {
+                            lblGenerated.Visibility = Visibility.Visible; iconOK.Visibility = Visibility.Visible;
+                        }
                     };
                     sendQuestion.RunWorkerAsync();
                 }

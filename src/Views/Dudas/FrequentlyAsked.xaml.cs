@@ -32,9 +32,9 @@ namespace CaldaVel.Views.Dudas
             if (myDataGrid.SelectedItem == null) { return; }
             classPreguntas thisRow = (classPreguntas)myDataGrid.SelectedItem;
             ShowDialog dialogo = new ShowDialog();
-            // The answer is read again from the database by id rather than taken from the clicked
-            // row. The result is null if that id is no longer listed.
-            classPreguntas result = thisResponse(thisRow.idPreguntaFrecuente);
+            // The answer is read again from the database by id; the clicked row is shown when that
+            // id is no longer listed.
+            classPreguntas result = thisResponse(thisRow.idPreguntaFrecuente) ?? thisRow;
             dialogo.txPregunta.Text = Tools.noHTML(result.pregunta);
             dialogo.txRespuesta.Text = Tools.noHTML(result.respuesta);
             dialogo.Topmost = true;

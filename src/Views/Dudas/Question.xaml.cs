@@ -99,6 +99,8 @@ namespace CaldaVel.Views.Dudas
                 {
                     lbError.Content = "";
                     this.loadingImg.Visibility = Visibility.Visible;
+                    // No second click while the query is being saved.
+                    this.btnEnviar.IsEnabled = false;
                     BackgroundWorker worker = new BackgroundWorker();
                     // The server insert runs first. The local copy is saved afterwards whether or
                     // not the server accepted it.
@@ -164,16 +166,21 @@ namespace CaldaVel.Views.Dudas
                     {
                         this.loadingImg.Visibility = Visibility.Hidden;
                         this.lbError.Content = "";
-                        this.atError.Text = "";
+                        this.atError.Text = error;
                         this.loadingImg.Visibility = Visibility.Hidden;
                         this.lbError.Visibility = Visibility.Visible;
+                        db1.Dispose();
 
-                        // The button is hidden right after this, so the same form cannot be sent
-                        // twice.
+                        // The button now reads "Cerrar" and closes the view, so the same form
+                        // cannot be sent twice. The success icon shows only when the query was sent.
+                        this.btnEnviar.Content = "Cerrar";
+                        this.btnEnviar.IsEnabled = true;
                         this.btnEnviar.Click += new RoutedEventHandler(btnEnviar_ClickClose);
-                        this.lblGenerated.Visibility = Visibility.Visible;
-                        this.iconOK.Visibility = Visibility.Visible;
-                        this.btnEnviar.Visibility = Visibility.Hidden;
+                        if (error == TextError.ConsultaOK)
+                        {
+                            this.lblGenerated.Visibility = Visibility.Visible;
+                            this.iconOK.Visibility = Visibility.Visible;
+                        }
                     };
                     worker.RunWorkerAsync();
                 }

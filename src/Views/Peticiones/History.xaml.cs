@@ -34,7 +34,7 @@ namespace CaldaVel.Views.Peticiones
 
         private void myDataGrid_MouseClick(object sender, EventArgs e)
         {
-            COFALOCALEntities db = new COFALOCALEntities();
+            using COFALOCALEntities db = new COFALOCALEntities();
             if (myDataGrid.SelectedItem == null)
             {
                 return;
@@ -52,7 +52,7 @@ namespace CaldaVel.Views.Peticiones
             dialog.txIdpeticion.Text = "#" + peticion.sidPeticion.ToString();
             dialog.txAlmacen.Text = peticion.almacen;
             // Lines and products are matched by id in memory. SingleOrDefault throws on duplicate
-            // ids and gives null for a missing product.
+            // ids and gives null for a missing product, whose number and description stay empty.
             List<L_PETICIONES_PRODUCTOS> productos = Tools.getProducts();
             List<L_PETICIONES_LINEAS> lineas = db.L_PETICIONES_LINEAS.Where(x => x.idPeticion == longidPeticion).ToList();
             string articulos = "";
@@ -60,7 +60,7 @@ namespace CaldaVel.Views.Peticiones
             {
                 // Quantities below 10 get two leading spaces so the numbers line up.
                 articulos += item.cantidad < 10 ? "  " + item.cantidad.ToString() : item.cantidad.ToString();
-                articulos = articulos + " unid. " + productos.SingleOrDefault(x => x.id == item.idProducto).numArticulo + " - " + productos.SingleOrDefault(x => x.id == item.idProducto).desc + "\n";
+                articulos = articulos + " unid. " + productos.SingleOrDefault(x => x.id == item.idProducto)?.numArticulo + " - " + productos.SingleOrDefault(x => x.id == item.idProducto)?.desc + "\n";
             }
             dialog.txArticulos.Text = articulos;
             dialog.Topmost = true;

@@ -51,14 +51,14 @@ namespace CaldaVel.Views.Peticiones
             {
                 btnEnviar.Content = "Sin conexion";
             }
-            // An empty value means a connection exists but no pharmacy is set. hasFarm stays
-            // false, so Validate never enables sending.
+            // An empty value means a connection exists but no pharmacy is set. Without a
+            // connection or a pharmacy hasFarm stays false, so Validate never enables sending.
             if (ckFarmData == "")
             {
                 ckFarmData = "Sin farmacia";
                 btnEnviar.Content = ckFarmData;
             }
-            else
+            else if (farmaciaLogged != null)
             {
                 hasFarm = true;
             }
@@ -263,6 +263,7 @@ namespace CaldaVel.Views.Peticiones
                 worker.RunWorkerCompleted += delegate
                 {
                     loadingImg.Visibility = Visibility.Hidden;
+                    dbl.Dispose();
                     // The error label being visible is the only signal of failure passed from
                     // DoWork. A run that saved nothing without throwing still shows success.
                     if (lblError.Visibility != Visibility.Visible)
@@ -312,11 +313,12 @@ namespace CaldaVel.Views.Peticiones
             e.Handled = regex.IsMatch(e.Text);
             if (e.Handled == false)
             {
-                object idProduct = ((TextBox)sender).Tag;
-                // e.Text is the single typed character, not the whole field. Typing 6 with
-                // multiplo 3 sets the quantity to 6, and typing 5 sets it to 0. Values that are
+                TextBox box = (TextBox)sender;
+                object idProduct = box.Tag;
+                // The whole field as it reads with the typed character. Typing 6 with multiplo 3
+                // sets the quantity to 6, and 15 sets it to 15, but 5 sets it to 0. Values that are
                 // not a multiple of multiplo fall back to 0.
-                int take = Convert.ToInt16(e.Text);
+                int.TryParse(box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text), out int take);
 
                 var myList = (List<ProductDTO>)myDataGrid.Items.SourceCollection;
                 var mine = myList.Find(x => x.idProduct.ToString() == idProduct.ToString());

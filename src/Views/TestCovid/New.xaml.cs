@@ -103,7 +103,7 @@ namespace CaldaVel.Views.TestCovid
         private void btnEnviarTestCovid_Click(object sender, RoutedEventArgs e)
         {
             // Disabled to stop repeated clicks while sending. ComprobarCampos enables it again
-            // whatever it returns.
+            // whatever it returns, and a sent test disables it until a new request.
             btnEnviarTestCovid.IsEnabled = false;
             if (!ComprobarCampos())
             {
@@ -115,6 +115,7 @@ namespace CaldaVel.Views.TestCovid
                 if (testCovidManager.InsertNewTestCovidLine(testCovid))
                 {
                     lbMsgTestCovid.Content = "Petición enviada correctamente.";
+                    btnEnviarTestCovid.IsEnabled = false;
                 }
                 else
                 {
