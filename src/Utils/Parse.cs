@@ -24,7 +24,7 @@ namespace CaldaVel.Utils
                     {
                         result = true;
                     }
-                    else if (value is int && Parse.parseInt(value) > 0) {
+                    else if (value is int && parseInt(value) > 0) {
                         result = true;
                     }
                 }             
@@ -126,13 +126,11 @@ namespace CaldaVel.Utils
 
         public static string dateToMonthString(DateTime value, string culture = "es-ES")
         {
-            string result = string.Empty;
             return value.ToString("MMMM",new CultureInfo(culture));
         }
 
         public static string dateToString(DateTime value, string format)
         {
-            string result = string.Empty;
             return value.ToString(format, CultureInfo.InvariantCulture);
         }
 
@@ -174,7 +172,7 @@ namespace CaldaVel.Utils
                     {
                         foreach (KeyValuePair<string, string> kvp in parcheLanguaje)
                         {
-                            value = value.ToString().ToLower().ToLower().Replace(kvp.Key, kvp.Value);
+                            value = value.ToString().ToLower().Replace(kvp.Key, kvp.Value);
                         }
                         result = DateTime.Parse(value.ToString(), culture, DateTimeStyles.None);
                     }
@@ -205,7 +203,7 @@ namespace CaldaVel.Utils
                 else {
                     try
                     {
-                        result = value.GetType().GetProperties().Select(x => x).ToDictionary(x => x.Name, x => x.GetGetMethod().Invoke(value, null) == null ? "" : x.GetGetMethod().Invoke(value, null).ToString());
+                        result = value.GetType().GetProperties().ToDictionary(x => x.Name, x => x.GetGetMethod().Invoke(value, null) == null ? "" : x.GetGetMethod().Invoke(value, null).ToString());
                     }
                     catch (Exception)
                     {
