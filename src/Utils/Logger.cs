@@ -99,7 +99,7 @@ namespace CaldaVel.Utils
             // are not.
             var frame = stackTrace.GetFrame(0);
 
-            string nessage = ex.Message;
+            string message = ex.Message;
 
             var errFile = frame.GetFileName();
             var method = frame.GetMethod().Name;
@@ -107,11 +107,11 @@ namespace CaldaVel.Utils
             while (ex.InnerException != null)
             {
                 ex = ex.InnerException;
-                nessage += " " + ex.Message;
+                message += " " + ex.Message;
             }
             var errCol = frame.GetFileColumnNumber();
 
-            return nessage + " " + errFile + " " + Convert.ToString(errLine) + "/" + Convert.ToString(errCol) + " - " + method;
+            return message + " " + errFile + " " + Convert.ToString(errLine) + "/" + Convert.ToString(errCol) + " - " + method;
         }
     }
 }
