@@ -81,30 +81,26 @@ namespace CaldaVel.Utils
         {
             try
             {
-                Uri tUri = null;
                 //Definición de los datos de Exchange
                 string tMyExchangeServer = MailProperties2003.smtpHost;
                 string tMyMailboxName = MailProperties2003.smtpAccount;
                 string tMyName = MailProperties2003.smtpUser;
-                string tMyDestinatario = mailTo;
-                string tSubject = subject;
-                string tMyMessageBody = body;
 
                 //Crear la URI del buzón de correo de Exchange 
 
-                tUri = new Uri("https://" + tMyExchangeServer + "/Exchange/" + tMyMailboxName + "/" + "%23%23" + "DavMailSubmissionURI" + "%23%23" + "/");
+                Uri tUri = new Uri("https://" + tMyExchangeServer + "/Exchange/" + tMyMailboxName + "/" + "%23%23" + "DavMailSubmissionURI" + "%23%23" + "/");
                 //Crear el objeto HttpWebRequest 
                 HttpWebRequest tMyHttpWebRequest = (HttpWebRequest)WebRequest.Create(tUri);
                 // Crear el mensaje de texto 
                 string tMyEmailMessage = "From: " + tMyName +
-                                        "\nTo: " + tMyDestinatario +
-                                        "\nSubject: " + tSubject +
+                                        "\nTo: " + mailTo +
+                                        "\nSubject: " + subject +
                                         "\nDate: " + DateTime.Now.ToString() +
                                         "\nX-Mailer: My DAV mailer" +
                                         "\nMIME-Version: 1.0" +
                                         "\nContent-Type: text/html; charset=\"utf-8\"" +
                                         "\nContent-Transfer-Encoding: 8bit" +
-                                        "\n\n" + tMyMessageBody;
+                                        "\n\n" + body;
                 //Definir las credenciales necesarias 
                 NetworkCredential tMyCredential = new NetworkCredential(MailProperties2003.smtpAccount, MailProperties2003.smtpPassword);
                 // The credentials are registered for this exact URI with the Basic scheme only.
@@ -124,10 +120,9 @@ namespace CaldaVel.Utils
                 //'Los caracteres acentuados los envía a interrogantes porque para la codificación tARGET (ASCII), 
                 //'el lenguaje intenta cambiar el valor de los Ánsis a la página de códigos activa en ese momento. 
                 //'En este caso, Unicode a ANSI no tiene ninguna matriz de caracteres que sustituya.
-                string tMyEmailMessage_1 = tMyEmailMessage;
                 // Accented characters take two UTF-8 bytes, so "á" is 1 char but 2 bytes.
                 // ContentLength must be the byte count, or the server will see a truncated body.
-                byte[] tMyBytesMessage = tMyUTF8.GetBytes(tMyEmailMessage_1); //solucion acentos
+                byte[] tMyBytesMessage = tMyUTF8.GetBytes(tMyEmailMessage); //solucion acentos
                 tMyHttpWebRequest.ContentLength = tMyBytesMessage.Length;
                 using (Stream tMyStream = tMyHttpWebRequest.GetRequestStream())
                 {
@@ -166,8 +161,7 @@ namespace CaldaVel.Utils
         {
             try
             {
-                MailMessage correo = null;
-                correo = new MailMessage();
+                MailMessage correo = new MailMessage();
                 correo.To.Add(mailTo);
                 correo.From = new MailAddress(MailPropertiesNew.smtpFrom, string.Empty, Encoding.UTF8);
                 correo.Subject = subject;
@@ -187,7 +181,7 @@ namespace CaldaVel.Utils
             }
             catch (Exception ex)
             {
-                Utils.Logger.Log(ex.Message, true);
+                Logger.Log(ex.Message, true);
                 return false;
             }
             return true;
