@@ -14,7 +14,7 @@ namespace CaldaVel.Utils
 
         public static C_COFAWIN getTestVersionSyvodex()
         {
-            C_COFAWIN lastcofa = new C_COFAWIN();
+            C_COFAWIN lastcofa;
 
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
@@ -27,7 +27,7 @@ namespace CaldaVel.Utils
 
         public static C_COFAWIN getLastVersionSyvodex(bool testmode=false)
         {
-            C_COFAWIN lastcofa = new C_COFAWIN();
+            C_COFAWIN lastcofa;
 
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
@@ -41,7 +41,7 @@ namespace CaldaVel.Utils
         public static string GetLinkFromV(double version)
         {
             string link = "";
-            C_COFAWIN syvodex = new C_COFAWIN();
+            C_COFAWIN syvodex;
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
                 syvodex = entities.C_COFAWIN.Where(x => x.Version == version).OrderByDescending(x => x.id).FirstOrDefault();
@@ -71,7 +71,7 @@ namespace CaldaVel.Utils
             C_COFAWIN cofawin = getLastVersionSyvodex(false);
             // The stable channel is checked first, and a newer stable release forces an update for
             // everyone. Test builds are only considered when no newer stable release exists.
-            if (cofawin.Version > Updater.getThisVersion())
+            if (cofawin.Version > getThisVersion())
             {
                 needUpdate = true;
 
@@ -80,10 +80,9 @@ namespace CaldaVel.Utils
             else
             {
                 C_COFAWIN cofav = getLastVersionSyvodex(true);
-                if (cofav != null && cofav.Version > Updater.getThisVersion())
+                if (cofav != null && cofav.Version > getThisVersion())
                 {
-                    List<C_COFAWIN_TESTERS> testers = new List<C_COFAWIN_TESTERS>();
-                    testers = GetTesters();
+                    List<C_COFAWIN_TESTERS> testers = GetTesters();
                     // The user's id is used as the tester key.
                     string colegiado = Tools.getUserInfo().idContactoNavision.ToString();
 
@@ -101,7 +100,7 @@ namespace CaldaVel.Utils
 
         public static List<C_COFAWIN_TESTERS> GetTesters()
         {
-            List<C_COFAWIN_TESTERS> testers = new List<C_COFAWIN_TESTERS>();
+            List<C_COFAWIN_TESTERS> testers;
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
                 // Soft-deleted testers are excluded, so removing a tester only needs the flag set.
@@ -134,7 +133,7 @@ namespace CaldaVel.Utils
             C_COFAWIN cofawin = GetLatestVersionForMe(isTester);
 
             // Null means no build newer than the running one.
-            if (cofawin.Version > Updater.getThisVersion())
+            if (cofawin.Version > getThisVersion())
             {
                 return cofawin;
             }
@@ -165,17 +164,16 @@ namespace CaldaVel.Utils
 
                 }
             }
-            catch (Exception e)
+            catch (Exception)
             {
                 // Any query error is swallowed, and the caller gets whatever was assigned before
                 // the failure, possibly the empty instance from above.
-                string error = e.Message;
             }
             return cofawin;
         }
         public static C_COFAWIN GetLatestVersion(bool testmode = false)
         {
-            C_COFAWIN cofawin = new C_COFAWIN();
+            C_COFAWIN cofawin;
 
             using (syvodex_web_prodEntities entities = new syvodex_web_prodEntities())
             {
