@@ -32,7 +32,7 @@ namespace CaldaVel.BL
                 {
                     result = barcode;
                 }
-            }catch(Exception ex)
+            }catch(Exception)
             {
 
             }
@@ -78,7 +78,7 @@ namespace CaldaVel.BL
                     }
                 }
 
-            }catch(Exception ex)
+            }catch(Exception)
             {
                 result = "MM/AA";
             }
