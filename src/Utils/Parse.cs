@@ -138,7 +138,7 @@ namespace CaldaVel.Utils
         /// Maps the Spanish month abbreviations that the "es" culture parse rejects to English.
         /// Replacement is by substring on lower-cased text.
         /// </summary>
-        private static Dictionary<string, string> parcheLanguaje = new Dictionary<string, string>
+        private static Dictionary<string, string> parcheLenguaje = new Dictionary<string, string>
         {
             { "ene", "Jan" },{ "mar", "March" },{ "abr", "Apr" },{ "ago", "Aug" },{ "dic", "Dec" }
         };
@@ -170,7 +170,7 @@ namespace CaldaVel.Utils
                 {
                     try
                     {
-                        foreach (KeyValuePair<string, string> kvp in parcheLanguaje)
+                        foreach (KeyValuePair<string, string> kvp in parcheLenguaje)
                         {
                             value = value.ToString().ToLower().Replace(kvp.Key, kvp.Value);
                         }
