@@ -111,7 +111,7 @@ namespace CaldaVel.Utils
 
         public static bool  IsTester()
         {
-            bool newV = false;
+            bool isTester = false;
             List<C_COFAWIN_TESTERS> testers = GetTesters();
             string colegiado = Tools.getUserInfo().idContactoNavision.ToString();
 
@@ -121,12 +121,12 @@ namespace CaldaVel.Utils
             if (testers.Where(x => x.colegiado == iColegiado)
                 .FirstOrDefault() !=null)
             {
-                newV = true;
-                return newV;
+                isTester = true;
+                return isTester;
 
             }
 
-            return newV;
+            return isTester;
         }
         public static C_COFAWIN NewVersionForMe(bool isTester)
         {
