@@ -2,11 +2,11 @@ namespace CaldaVel.Models.prod
 {
     using System;
     
+    /// <summary>
+    /// Raw product table with imported column names; they must match the mapping exactly.
+    /// </summary>
     public partial class C_COFAWIN
     {
-        /// <summary>
-        /// Raw product table with imported column names; they must match the mapping exactly.
-        /// </summary>
         /// <summary>
         /// article is required while most other columns are nullable.
         /// </summary>
