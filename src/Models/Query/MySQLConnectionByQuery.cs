@@ -215,7 +215,7 @@ namespace CaldaVel.Models.Query {
 
                 // The column list and the parameter list are in the same order; a column added to
                 // one needs its parameter added to the other.
-                var inserted = @"INSERT INTO TEST_COVID (entidad, idOrigen, origen, tipoCentro, fechaMuestra, farmaceutico, colegiado, apellido1, apellido2, nombre, fNacimiento, sip, dni, pasaporte, telefono, correo, ingresadoHospital, sintomas, ocupacion, tipoMuestra, test, testRapido, nomComercial, resultado, denominacionFarmacia, sexo, municipioResidencia, codigoPostal, ct, horaTomaMuestra, fechaObtencionResultado, horaResultado, fabricante,  varianteBuscada, varianteLocalizada, fechaExpedicion) 
+                var insertSql = @"INSERT INTO TEST_COVID (entidad, idOrigen, origen, tipoCentro, fechaMuestra, farmaceutico, colegiado, apellido1, apellido2, nombre, fNacimiento, sip, dni, pasaporte, telefono, correo, ingresadoHospital, sintomas, ocupacion, tipoMuestra, test, testRapido, nomComercial, resultado, denominacionFarmacia, sexo, municipioResidencia, codigoPostal, ct, horaTomaMuestra, fechaObtencionResultado, horaResultado, fabricante,  varianteBuscada, varianteLocalizada, fechaExpedicion) 
                                   VALUES(@entidad, @idOrigen, @origen, @tipoCentro, @fechaMuestra, @farmaceutico, @colegiado, @apellido1, @apellido2, @nombre, @fNacimiento, @sip, @dni, @pasaporte, @telefono, @correo, @ingresadoHospital, @sintomas, @ocupacion, @tipoMuestra, @test, @testRapido, @nomComercial, @resultado, @denominacionFarmacia, @sexo, @municipioResidencia, @codigoPostal, @ct, @horaTomaMuestra, @fechaObtencionResultado, @horaResultado, @fabricante, @varianteBuscada, @varianteLocalizada, @fechaExpedicion)";
                 var parameters = new object[] {
                     new MySqlParameter("@entidad", ToSqlText(item.entidad)),
@@ -259,7 +259,7 @@ namespace CaldaVel.Models.Query {
                 // affected row count, which is not checked. Success means only that no exception
                 // occurred.
                 using (var ctx = new prod.syvodex_web_prodEntities()) {
-                    ctx.Database.ExecuteSqlCommand(inserted, parameters);
+                    ctx.Database.ExecuteSqlCommand(insertSql, parameters);
                 }
                 return true;
             }
@@ -401,7 +401,7 @@ namespace CaldaVel.Models.Query {
             var _res = new CofawinDTO();
             try
             {
-                bool seccessModeTest = false;
+                bool successModeTest = false;
                 using (MySqlCommand command = new MySqlCommand()) {
                     myConn.Open();
                     command.Connection = myConn;
@@ -409,7 +409,7 @@ namespace CaldaVel.Models.Query {
                     command.CommandText = $"SELECT * FROM `_COFAWIN` WHERE testMode = {testmode} ORDER BY id DESC LIMIT 1";
                     using (var reader = command.ExecuteReader()) {
                         while (reader.Read()) {
-                            seccessModeTest = true;
+                            successModeTest = true;
                             _res.id = Convert.ToInt32(reader[nameof(_res.id)]);
                             _res.link = reader[nameof(_res.link)].ToString();
                             _res.testMode = Convert.ToBoolean(reader[nameof(_res.testMode)]);
@@ -420,7 +420,7 @@ namespace CaldaVel.Models.Query {
                     }
 
                     // When test mode finds no row, it falls back to the newest non-test release.
-                    if (testmode && !seccessModeTest) {
+                    if (testmode && !successModeTest) {
                         command.CommandText = $"SELECT * FROM `_COFAWIN` WHERE testMode = {false.ToString()} ORDER BY id DESC LIMIT 1";
                         using (var reader2 = command.ExecuteReader()) {
                             while (reader2.Read()) {
@@ -434,10 +434,9 @@ namespace CaldaVel.Models.Query {
                     myConn.Close();
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 myConn.Close();
-                string error = ex.Message;
             }
             return _res;
         }
