@@ -23,16 +23,12 @@ namespace CaldaVel.DTO
                                     List<Models.prod.PRODUCTOS_CAMBIOS_PRECIO> Cambios_precio_este_item = null)
         {            
             this.Producto = item;                       
-            Producto.categoriaProductoName = item.categoriaProductoName;
 
             //info precios 
             DateTime today = DateTime.Now;
             // First day of the current month, used as the date whenever a product has no billing
             // price date.
             DateTime fechaDefecto = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-            string fechaDefectoString = fechaDefecto.ToString("dd/MM/yyyy");
-
-            DateTime mostrarSiNuevoPrecioFechaFinal = DateTime.Now.AddDays(-60);
 
             DateTime fechaUltimaAct = item.fecha_preciofacturacion.HasValue ? item.fecha_preciofacturacion.Value : fechaDefecto;
             string fechaUltimaActString = fechaUltimaAct.ToString("dd/MM/yyyy");
@@ -45,7 +41,6 @@ namespace CaldaVel.DTO
             string strFechaNuevo = "";                    
 
             DateTime fechaActualizacionATexto = item.fecha_preciofacturacion.HasValue ? item.fecha_preciofacturacion.Value : fechaDefecto;
-            string aa = fechaActualizacionATexto.ToString("dd/MM/yyyy");
 
             // Any price change at all turns on tipoNaranja, whatever branch follows.
             if (Cambios_precio_este_item != null && Cambios_precio_este_item.Count > 0)
@@ -58,7 +53,6 @@ namespace CaldaVel.DTO
                     //mostrar último precio y precio nuevo
                     precioNuevo = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[0].cambiosPrecioPVPIva.Value.ToString() : "";
 
-                    DateTime tempPrecioNuevo = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     fechaNuevo = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     strFechaNuevo = fechaNuevo.ToString("dd/MM/yyyy");
 
@@ -67,7 +61,6 @@ namespace CaldaVel.DTO
                     {
                         colUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
 
-                        DateTime tempUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioFechaCambio;
                         colFechaCambioUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioFechaCambio;
                         strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                     }
@@ -75,12 +68,6 @@ namespace CaldaVel.DTO
                 else if (fechaActualizacionATexto > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
                 {
                     colUltimoPrecio = item.preciofacturacion.HasValue ? item.preciofacturacion.ToString() : "";
-
-                    if (item.fecha_preciofacturacion.HasValue)
-                    {
-                        DateTime tempFechaCambioUltimoPrecio = (DateTime) item.fecha_preciofacturacion;
-                        string.Format(tempFechaCambioUltimoPrecio.ToString());
-                    }
                 }
                 else
                 {
@@ -89,7 +76,6 @@ namespace CaldaVel.DTO
                     colUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? 
                         Cambios_precio_este_item[0].cambiosPrecioPVPIva.ToString() : "";
 
-                    DateTime tempFechaUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     colFechaCambioUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                 }
