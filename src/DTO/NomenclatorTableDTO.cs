@@ -35,8 +35,6 @@ namespace CaldaVel.DTO
             string precio = item.preciofacturacion.HasValue ? this.Producto.preciofacturacion.Value.ToString() : "";
             string colUltimoPrecio = "";
             string precioNuevo = "";
-            DateTime colFechaCambioUltimoPrecio = fechaDefecto;
-            string strFechaCambioUltimoPrecio = "";
             DateTime fechaNuevo = fechaDefecto;
             string strFechaNuevo = "";                    
 
@@ -56,13 +54,10 @@ namespace CaldaVel.DTO
                     fechaNuevo = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     strFechaNuevo = fechaNuevo.ToString("dd/MM/yyyy");
 
-                    // With only one change, the last price and its date stay empty.
+                    // With only one change, the last price stays empty.
                     if (Cambios_precio_este_item.Count > 1)
                     {
                         colUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
-
-                        colFechaCambioUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioFechaCambio;
-                        strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                     }
                 }
                 else if (fechaActualizacionATexto > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
@@ -72,12 +67,9 @@ namespace CaldaVel.DTO
                 else
                 {
                     // Otherwise the latest change is already in effect and is shown as the last
-                    // price with its date.
+                    // price.
                     colUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? 
                         Cambios_precio_este_item[0].cambiosPrecioPVPIva.ToString() : "";
-
-                    colFechaCambioUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
-                    strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                 }
             }
 
