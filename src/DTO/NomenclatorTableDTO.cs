@@ -38,8 +38,6 @@ namespace CaldaVel.DTO
             DateTime fechaNuevo = fechaDefecto;
             string strFechaNuevo = "";                    
 
-            DateTime fechaActualizacionATexto = item.fecha_preciofacturacion.HasValue ? item.fecha_preciofacturacion.Value : fechaDefecto;
-
             // Any price change at all turns on tipoNaranja, whatever branch follows.
             if (Cambios_precio_este_item != null && Cambios_precio_este_item.Count > 0)
             {
@@ -60,7 +58,7 @@ namespace CaldaVel.DTO
                         colUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
                     }
                 }
-                else if (fechaActualizacionATexto > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
+                else if (fechaUltimaAct > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
                 {
                     colUltimoPrecio = item.preciofacturacion.HasValue ? item.preciofacturacion.ToString() : "";
                 }
