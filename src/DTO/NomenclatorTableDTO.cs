@@ -84,12 +84,12 @@ namespace CaldaVel.DTO
             this.colInfo = string.Empty;
 
             // The product's own history entry, if the list holds one.
-            var item2 = Cambios_este_item != null ? Cambios_este_item.Where(x => x.codesp.Equals(item.codesp)).FirstOrDefault() : null;
-            if (item2 != null)
+            var historialProducto = Cambios_este_item != null ? Cambios_este_item.Where(x => x.codesp.Equals(item.codesp)).FirstOrDefault() : null;
+            if (historialProducto != null)
             {
-                this.cambio = item2.cambios;
-                this.fechaCambio = item2.fecha;
-                this.esNuevo = item2.esnuevo;
+                this.cambio = historialProducto.cambios;
+                this.fechaCambio = historialProducto.fecha;
+                this.esNuevo = historialProducto.esnuevo;
             }
             else
             {
