@@ -82,9 +82,8 @@ namespace CaldaVel.BL
 
                 return listProductosDTO;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
 
             return listProductosDTO;
@@ -516,9 +515,8 @@ namespace CaldaVel.BL
                 res.faltasCismed = producto.faltasCismed;
                 res.masInfo = string.Empty;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
 
             return res;
@@ -762,10 +760,8 @@ namespace CaldaVel.BL
                     DTOList.Add(producto);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
 
 
@@ -847,10 +843,8 @@ namespace CaldaVel.BL
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
 
 
@@ -903,10 +897,8 @@ namespace CaldaVel.BL
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
         }
 
