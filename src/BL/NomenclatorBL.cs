@@ -94,14 +94,11 @@ namespace CaldaVel.BL
         public List<CaldaVel.DTO.NomenclatorTableDTO> GetNomenclatorTableDTO_Cambios()
         {
 
-            List<CaldaVel.DTO.NomenclatorTableDTO> productosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
-            List<CaldaVel.Models.DTOs.PRODUCTOS> productos = new List<CaldaVel.Models.DTOs.PRODUCTOS>();
-
             // This must run before the mapping below. GetProductos reloads
             // LIST_HISTORIAL_CAMBIOS_PRODUCTOs, and that reloaded list is the one passed on here.
-            productos = ListProductosDTO();
+            List<CaldaVel.Models.DTOs.PRODUCTOS> productos = ListProductosDTO();
 
-            productosDTO = mapperNomenclatorTable_Cambios(productos, "", LIST_HISTORIAL_CAMBIOS_PRODUCTOs);
+            List<CaldaVel.DTO.NomenclatorTableDTO> productosDTO = mapperNomenclatorTable_Cambios(productos, "", LIST_HISTORIAL_CAMBIOS_PRODUCTOs);
 
             // translate cambios from database to human language
             TranslatorJSON(productosDTO);
@@ -172,12 +169,10 @@ namespace CaldaVel.BL
         {
             using (var context = new syvodex_web_prodEntities())
             {
-                C_COFAWIN_TOASTS_USER_DATE toasts_user_date = new C_COFAWIN_TOASTS_USER_DATE();
-
                 string colegiado = Tools.GetLoggedUser().idContactoNavision.ToString();
                 // One row is kept per colegiado; it is updated when it exists and inserted
                 // otherwise.
-                toasts_user_date = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado.Equals(colegiado)).FirstOrDefault();
+                C_COFAWIN_TOASTS_USER_DATE toasts_user_date = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado.Equals(colegiado)).FirstOrDefault();
 
                 if (toasts_user_date != null)
                 {
@@ -258,17 +253,15 @@ namespace CaldaVel.BL
             DateTime fechaResult = new DateTime();
             string colegiado = Tools.GetLoggedUser().idContactoNavision.ToString();
 
-            C_COFAWIN_TOASTS_USER_DATE toastUser = new C_COFAWIN_TOASTS_USER_DATE();
             using (var context = new syvodex_web_prodEntities())
             {
-                toastUser = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado == colegiado).FirstOrDefault();
+                C_COFAWIN_TOASTS_USER_DATE toastUser = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado == colegiado).FirstOrDefault();
 
                 if (toastUser != null)
                 {
                     DateTime fechaUltimoAviso = toastUser.fecha_ultimo_aviso.Value;
 
-                    C_COFAWIN_VARS varGeneral = new C_COFAWIN_VARS();
-                    varGeneral = context.C_COFAWIN_VARS.Where(x => x.id == 1).FirstOrDefault();
+                    C_COFAWIN_VARS varGeneral = context.C_COFAWIN_VARS.Where(x => x.id == 1).FirstOrDefault();
                     // When the C_COFAWIN_VARS row with id 1 or its day count is missing, the maximum
                     // falls back to 3 days.
                     int maxNomenclatorDias = varGeneral != null && varGeneral.Nomenclator_Dias_Notificaciones.HasValue ? varGeneral.Nomenclator_Dias_Notificaciones.Value : 3;
@@ -339,7 +332,7 @@ namespace CaldaVel.BL
 
             DateTime fechaCorte = FECHA_CORTE_GRID_X2;
 
-            List<CaldaVel.Models.prod.PRODUCTOS> productos = new List<CaldaVel.Models.prod.PRODUCTOS>();
+            List<CaldaVel.Models.prod.PRODUCTOS> productos;
 
             // Calling this also refreshes the static history list that later steps read.
             List<HISTORIAL_CAMBIOS_PRODUCTOS> HISTORIAL_CAMBIOS_PRODUCTOS = GetList_HISTORIAL_CAMBIOS_PRODUCTOS(fechaCorte);
@@ -498,11 +491,9 @@ namespace CaldaVel.BL
 
                 if (cambiosPrecios.Count > 0)
                 {
-                    var cambios = new Dictionary<string, classJSON>();
-
                     // The cambios text is a JSON object keyed by field name; each value holds
                     // "nuevo" and "antiguo".
-                    cambios = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(cambiosPrecios[0].cambios);
+                    var cambios = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(cambiosPrecios[0].cambios);
 
                     if (cambios != null && cambios.ContainsKey("preciofacturacion"))
                     {
@@ -745,16 +736,14 @@ namespace CaldaVel.BL
         /// </summary>
         public List<CaldaVel.Models.DTOs.PRODUCTOS> ListProductosDTO()
         {
-            List<PRODUCTOS> productos = new List<PRODUCTOS>();
-            productos = GetProductos();
+            List<PRODUCTOS> productos = GetProductos();
             List<CaldaVel.Models.DTOs.PRODUCTOS> DTOList = new List<CaldaVel.Models.DTOs.PRODUCTOS>();
 
             try
             {
                 foreach (PRODUCTOS item in productos)
                 {
-                    CaldaVel.Models.DTOs.PRODUCTOS producto = new CaldaVel.Models.DTOs.PRODUCTOS();
-                    producto = ParseProductoNormalToDTO(item);
+                    CaldaVel.Models.DTOs.PRODUCTOS producto = ParseProductoNormalToDTO(item);
 
 
                     DTOList.Add(producto);
@@ -791,7 +780,7 @@ namespace CaldaVel.BL
                     {
                         root = kvp.Key.ToLower();
 
-                        string textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault().Descripcion_usuario : "ha cambiado de {0} a {1}";
+                        string textoBaseCambio;
                         // Field names are matched without regard to case. A key with no mapping
                         // row is shown as the lowercased key.
                         string valorCorespondiente = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : root;
@@ -874,7 +863,7 @@ namespace CaldaVel.BL
         /// </summary>
         public static HISTORIAL_CAMBIOS_PRODUCTOS GetUltimoCambio()
         {
-            HISTORIAL_CAMBIOS_PRODUCTOS res = new HISTORIAL_CAMBIOS_PRODUCTOS();
+            HISTORIAL_CAMBIOS_PRODUCTOS res;
             using (var context = new syvodex_web_prodEntities())
             {
 
