@@ -335,13 +335,12 @@ namespace CaldaVel.BL
             List<CaldaVel.Models.prod.PRODUCTOS> productos;
 
             // Calling this also refreshes the static history list that later steps read.
-            List<HISTORIAL_CAMBIOS_PRODUCTOS> HISTORIAL_CAMBIOS_PRODUCTOS = GetList_HISTORIAL_CAMBIOS_PRODUCTOS(fechaCorte);
+            List<HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = GetList_HISTORIAL_CAMBIOS_PRODUCTOS(fechaCorte);
 
             // Se tienen que añadir además los cambios de precio
-            List<PRODUCTOS_CAMBIOS_PRECIO> listPRODUCTOS_CAMBIOS_PRECIO = LIST_PRODUCTOS_CAMBIOS_PRECIOs;
             List<string> ListCodesProduct = new List<string>();
-            ListCodesProduct.AddRange(HISTORIAL_CAMBIOS_PRODUCTOS.Select(x => x.codesp).ToList());
-            ListCodesProduct.AddRange(listPRODUCTOS_CAMBIOS_PRECIO.Select(x => x.codProducto).ToList());
+            ListCodesProduct.AddRange(historialCambios.Select(x => x.codesp).ToList());
+            ListCodesProduct.AddRange(LIST_PRODUCTOS_CAMBIOS_PRECIOs.Select(x => x.codProducto).ToList());
 
             using (var context = new syvodex_web_prodEntities())
             {
