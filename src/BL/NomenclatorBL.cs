@@ -39,14 +39,14 @@ namespace CaldaVel.BL
         /// </summary>
         public static DateTime FECHA_CORTE_PENULTIMO_PRECIO = Fecha_corte_Penultimo_Precio();
 
-        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_ofSearch(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs = null)
+        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_ofSearch(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = null)
         {
             List<CaldaVel.DTO.NomenclatorTableDTO> listProductosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
             if (list != null && list.Count > 0)
             {
                 foreach (CaldaVel.Models.DTOs.PRODUCTOS item in list)
                 {
-                    listProductosDTO.Add(new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, LIST_HISTORIAL_CAMBIOS_PRODUCTOs));
+                    listProductosDTO.Add(new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, historialCambios));
                 }
 
                 return listProductosDTO;
@@ -56,7 +56,7 @@ namespace CaldaVel.BL
         }
 
 
-        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_Cambios(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs = null)
+        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_Cambios(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = null)
         {
             var listProductosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
             try
@@ -67,7 +67,7 @@ namespace CaldaVel.BL
                     {
                         // Each product gets only its own history rows and its own price changes,
                         // newest first.
-                        var historialCambiosProducto = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x => x.codesp.Equals(item.codesp)).ToList();
+                        var historialCambiosProducto = historialCambios.Where(x => x.codesp.Equals(item.codesp)).ToList();
                         var listCambiosPrecio = LIST_PRODUCTOS_CAMBIOS_PRECIOs.Where(x => x.codProducto.Equals(item.codesp)).OrderByDescending(x => x.cambiosPrecioFechaCambio).ToList();
                         CaldaVel.DTO.NomenclatorTableDTO productoDTO = new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, historialCambiosProducto, listCambiosPrecio);
 
