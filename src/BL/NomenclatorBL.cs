@@ -762,7 +762,7 @@ namespace CaldaVel.BL
         {
             var stringsAndClassJSON = classJSON_y_producto.string_y_classJSON;
             String res = String.Empty;
-            string root = String.Empty;
+            string campo = String.Empty;
             int i = 0;
             try
             {
@@ -777,12 +777,12 @@ namespace CaldaVel.BL
                 {
                     foreach (KeyValuePair<string, classJSON> kvp in stringsAndClassJSON)
                     {
-                        root = kvp.Key.ToLower();
+                        campo = kvp.Key.ToLower();
 
                         string textoBaseCambio;
                         // Field names are matched without regard to case. A key with no mapping
                         // row is shown as the lowercased key.
-                        string valorCorespondiente = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : root;
+                        string descripcionCampo = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, campo, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, campo, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : campo;
 
                         // Every entry after the first is put on its own line. A cleared value (an
                         // empty or null "nuevo") uses the "no longer" text, which takes only the field
@@ -792,12 +792,12 @@ namespace CaldaVel.BL
                             if (!string.IsNullOrEmpty(kvp.Value.nuevo))
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault().Descripcion_usuario : "ha cambiado de {0} a {1}";
-                                res += System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente, kvp.Value.nuevo);
+                                res += System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo, kvp.Value.nuevo);
                             }
                             else
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
-                                res += System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
+                                res += System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo);
                             }
 
                         }
@@ -809,7 +809,7 @@ namespace CaldaVel.BL
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
                                 // When the first field was cleared, the result starts with a
                                 // newline; a changed first field does not.
-                                res = System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
+                                res = System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo);
                             }
                             else
                             {
@@ -817,7 +817,7 @@ namespace CaldaVel.BL
                                 // The template gets the field label and the new value only. A
                                 // "{1}" placeholder is filled with the new value, and the old
                                 // value is never passed.
-                                res = string.Format(textoBaseCambio, valorCorespondiente, kvp.Value.nuevo);
+                                res = string.Format(textoBaseCambio, descripcionCampo, kvp.Value.nuevo);
                             }
 
 
