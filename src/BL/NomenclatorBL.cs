@@ -909,50 +909,50 @@ namespace CaldaVel.BL
         {
             var data = new Dictionary<String, classJSON>();
 
-            classJSON_y_Producto classJSON_y_Producto = new classJSON_y_Producto();
+            classJSON_y_Producto resultado = new classJSON_y_Producto();
             if (item.cambio != "")
             {
                 data = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(item.cambio);
             }
-            classJSON_y_Producto.nomenclatorTableDTO = item;
+            resultado.nomenclatorTableDTO = item;
 
-            classJSON classJSON = new classJSON();
+            classJSON cambioPrecio = new classJSON();
 
             // Convert.ToDateTime uses the current culture to parse the stored date text.
             if(item.colFechaNuevoCambio != null && item.colFechaNuevoCambio != "" && Convert.ToDateTime(item.colFechaNuevoCambio) < DateTime.Now)
             {
-                classJSON.nuevo = item.colFechaNuevoCambio.ToString();
-                classJSON.antiguo = item.colPrecioFacturacion.ToString();
+                cambioPrecio.nuevo = item.colFechaNuevoCambio.ToString();
+                cambioPrecio.antiguo = item.colPrecioFacturacion.ToString();
 
             }
             else if (item.colPrecioFacturacion != null)
             {
-                classJSON.nuevo = item.colPrecioFacturacion.ToString();
-                classJSON.antiguo = item.colUltimoPrecio.ToString();
+                cambioPrecio.nuevo = item.colPrecioFacturacion.ToString();
+                cambioPrecio.antiguo = item.colUltimoPrecio.ToString();
 
-                if (classJSON.nuevo == classJSON.antiguo)
+                if (cambioPrecio.nuevo == cambioPrecio.antiguo)
                 {
                     if (data.Count > 0)
                     {
                         // The lookup is case-sensitive and needs the exact key
                         // "preciofacturacion". Without it the old price becomes an empty string.
                         KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                        classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
+                        cambioPrecio.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     }
                 }
                 else
                 {
                     KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                    classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
+                    cambioPrecio.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     // This writes back to the DTO, replacing the shown last price with the old
                     // value from the change JSON.
-                    item.colUltimoPrecio = classJSON.antiguo;
+                    item.colUltimoPrecio = cambioPrecio.antiguo;
                 }
             }
     
 
-            classJSON_y_Producto.string_y_classJSON = data;
-            return classJSON_y_Producto;
+            resultado.string_y_classJSON = data;
+            return resultado;
         }
 
         # region Classes: Classes used to convert JSON
