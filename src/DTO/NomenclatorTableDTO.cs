@@ -35,6 +35,8 @@ namespace CaldaVel.DTO
             string precio = item.preciofacturacion.HasValue ? this.Producto.preciofacturacion.Value.ToString() : "";
             string colUltimoPrecio = "";
             string precioNuevo = "";
+            DateTime colFechaCambioUltimoPrecio = fechaDefecto;
+            string strFechaCambioUltimoPrecio = "";
             DateTime fechaNuevo = fechaDefecto;
             string strFechaNuevo = "";                    
 
@@ -52,10 +54,13 @@ namespace CaldaVel.DTO
                     fechaNuevo = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
                     strFechaNuevo = fechaNuevo.ToString("dd/MM/yyyy");
 
-                    // With only one change, the last price stays empty.
+                    // With only one change, the last price and its date stay empty.
                     if (Cambios_precio_este_item.Count > 1)
                     {
                         colUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
+
+                        colFechaCambioUltimoPrecio = Cambios_precio_este_item[1].cambiosPrecioFechaCambio;
+                        strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                     }
                 }
                 else if (fechaUltimaAct > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
@@ -65,9 +70,12 @@ namespace CaldaVel.DTO
                 else
                 {
                     // Otherwise the latest change is already in effect and is shown as the last
-                    // price.
+                    // price with its date.
                     colUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? 
                         Cambios_precio_este_item[0].cambiosPrecioPVPIva.ToString() : "";
+
+                    colFechaCambioUltimoPrecio = Cambios_precio_este_item[0].cambiosPrecioFechaCambio;
+                    strFechaCambioUltimoPrecio = colFechaCambioUltimoPrecio.ToString("dd/MM/yyyy");
                 }
             }
 
