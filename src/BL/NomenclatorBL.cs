@@ -39,14 +39,14 @@ namespace CaldaVel.BL
         /// </summary>
         public static DateTime FECHA_CORTE_PENULTIMO_PRECIO = Fecha_corte_Penultimo_Precio();
 
-        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_ofSearch(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs = null)
+        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_ofSearch(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = null)
         {
             List<CaldaVel.DTO.NomenclatorTableDTO> listProductosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
             if (list != null && list.Count > 0)
             {
                 foreach (CaldaVel.Models.DTOs.PRODUCTOS item in list)
                 {
-                    listProductosDTO.Add(new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, LIST_HISTORIAL_CAMBIOS_PRODUCTOs));
+                    listProductosDTO.Add(new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, historialCambios));
                 }
 
                 return listProductosDTO;
@@ -56,7 +56,7 @@ namespace CaldaVel.BL
         }
 
 
-        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_Cambios(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs = null)
+        public List<CaldaVel.DTO.NomenclatorTableDTO> mapperNomenclatorTable_Cambios(List<CaldaVel.Models.DTOs.PRODUCTOS> list, string categoria, List<CaldaVel.Models.prod.HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = null)
         {
             var listProductosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
             try
@@ -67,7 +67,7 @@ namespace CaldaVel.BL
                     {
                         // Each product gets only its own history rows and its own price changes,
                         // newest first.
-                        var historialCambiosProducto = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x => x.codesp.Equals(item.codesp)).ToList();
+                        var historialCambiosProducto = historialCambios.Where(x => x.codesp.Equals(item.codesp)).ToList();
                         var listCambiosPrecio = LIST_PRODUCTOS_CAMBIOS_PRECIOs.Where(x => x.codProducto.Equals(item.codesp)).OrderByDescending(x => x.cambiosPrecioFechaCambio).ToList();
                         CaldaVel.DTO.NomenclatorTableDTO productoDTO = new CaldaVel.DTO.NomenclatorTableDTO(item, categoria, historialCambiosProducto, listCambiosPrecio);
 
@@ -82,9 +82,8 @@ namespace CaldaVel.BL
 
                 return listProductosDTO;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
 
             return listProductosDTO;
@@ -95,14 +94,11 @@ namespace CaldaVel.BL
         public List<CaldaVel.DTO.NomenclatorTableDTO> GetNomenclatorTableDTO_Cambios()
         {
 
-            List<CaldaVel.DTO.NomenclatorTableDTO> productosDTO = new List<CaldaVel.DTO.NomenclatorTableDTO>();
-            List<CaldaVel.Models.DTOs.PRODUCTOS> productos = new List<CaldaVel.Models.DTOs.PRODUCTOS>();
-
             // This must run before the mapping below. GetProductos reloads
             // LIST_HISTORIAL_CAMBIOS_PRODUCTOs, and that reloaded list is the one passed on here.
-            productos = ListProductosDTO();
+            List<CaldaVel.Models.DTOs.PRODUCTOS> productos = ListProductosDTO();
 
-            productosDTO = mapperNomenclatorTable_Cambios(productos, "", LIST_HISTORIAL_CAMBIOS_PRODUCTOs);
+            List<CaldaVel.DTO.NomenclatorTableDTO> productosDTO = mapperNomenclatorTable_Cambios(productos, "", LIST_HISTORIAL_CAMBIOS_PRODUCTOs);
 
             // translate cambios from database to human language
             TranslatorJSON(productosDTO);
@@ -173,12 +169,10 @@ namespace CaldaVel.BL
         {
             using (var context = new syvodex_web_prodEntities())
             {
-                C_COFAWIN_TOASTS_USER_DATE toasts_user_date = new C_COFAWIN_TOASTS_USER_DATE();
-
                 string colegiado = Tools.GetLoggedUser().idContactoNavision.ToString();
                 // One row is kept per colegiado; it is updated when it exists and inserted
                 // otherwise.
-                toasts_user_date = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado.Equals(colegiado)).FirstOrDefault();
+                C_COFAWIN_TOASTS_USER_DATE toasts_user_date = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado.Equals(colegiado)).FirstOrDefault();
 
                 if (toasts_user_date != null)
                 {
@@ -259,17 +253,15 @@ namespace CaldaVel.BL
             DateTime fechaResult = new DateTime();
             string colegiado = Tools.GetLoggedUser().idContactoNavision.ToString();
 
-            C_COFAWIN_TOASTS_USER_DATE toastUser = new C_COFAWIN_TOASTS_USER_DATE();
             using (var context = new syvodex_web_prodEntities())
             {
-                toastUser = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado == colegiado).FirstOrDefault();
+                C_COFAWIN_TOASTS_USER_DATE toastUser = context.C_COFAWIN_TOASTS_USER_DATE.Where(x => x.colegiado == colegiado).FirstOrDefault();
 
                 if (toastUser != null)
                 {
                     DateTime fechaUltimoAviso = toastUser.fecha_ultimo_aviso.Value;
 
-                    C_COFAWIN_VARS varGeneral = new C_COFAWIN_VARS();
-                    varGeneral = context.C_COFAWIN_VARS.Where(x => x.id == 1).FirstOrDefault();
+                    C_COFAWIN_VARS varGeneral = context.C_COFAWIN_VARS.Where(x => x.id == 1).FirstOrDefault();
                     // When the C_COFAWIN_VARS row with id 1 or its day count is missing, the maximum
                     // falls back to 3 days.
                     int maxNomenclatorDias = varGeneral != null && varGeneral.Nomenclator_Dias_Notificaciones.HasValue ? varGeneral.Nomenclator_Dias_Notificaciones.Value : 3;
@@ -340,16 +332,15 @@ namespace CaldaVel.BL
 
             DateTime fechaCorte = FECHA_CORTE_GRID_X2;
 
-            List<CaldaVel.Models.prod.PRODUCTOS> productos = new List<CaldaVel.Models.prod.PRODUCTOS>();
+            List<CaldaVel.Models.prod.PRODUCTOS> productos;
 
             // Calling this also refreshes the static history list that later steps read.
-            List<HISTORIAL_CAMBIOS_PRODUCTOS> HISTORIAL_CAMBIOS_PRODUCTOS = GetList_HISTORIAL_CAMBIOS_PRODUCTOS(fechaCorte);
+            List<HISTORIAL_CAMBIOS_PRODUCTOS> historialCambios = GetList_HISTORIAL_CAMBIOS_PRODUCTOS(fechaCorte);
 
             // Se tienen que añadir además los cambios de precio
-            List<PRODUCTOS_CAMBIOS_PRECIO> listPRODUCTOS_CAMBIOS_PRECIO = LIST_PRODUCTOS_CAMBIOS_PRECIOs;
             List<string> ListCodesProduct = new List<string>();
-            ListCodesProduct.AddRange(HISTORIAL_CAMBIOS_PRODUCTOS.Select(x => x.codesp).ToList());
-            ListCodesProduct.AddRange(listPRODUCTOS_CAMBIOS_PRECIO.Select(x => x.codProducto).ToList());
+            ListCodesProduct.AddRange(historialCambios.Select(x => x.codesp).ToList());
+            ListCodesProduct.AddRange(LIST_PRODUCTOS_CAMBIOS_PRECIOs.Select(x => x.codProducto).ToList());
 
             using (var context = new syvodex_web_prodEntities())
             {
@@ -499,11 +490,9 @@ namespace CaldaVel.BL
 
                 if (cambiosPrecios.Count > 0)
                 {
-                    var cambios = new Dictionary<string, classJSON>();
-
                     // The cambios text is a JSON object keyed by field name; each value holds
                     // "nuevo" and "antiguo".
-                    cambios = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(cambiosPrecios[0].cambios);
+                    var cambios = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(cambiosPrecios[0].cambios);
 
                     if (cambios != null && cambios.ContainsKey("preciofacturacion"))
                     {
@@ -516,9 +505,8 @@ namespace CaldaVel.BL
                 res.faltasCismed = producto.faltasCismed;
                 res.masInfo = string.Empty;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
             }
 
             return res;
@@ -747,25 +735,21 @@ namespace CaldaVel.BL
         /// </summary>
         public List<CaldaVel.Models.DTOs.PRODUCTOS> ListProductosDTO()
         {
-            List<PRODUCTOS> productos = new List<PRODUCTOS>();
-            productos = GetProductos();
+            List<PRODUCTOS> productos = GetProductos();
             List<CaldaVel.Models.DTOs.PRODUCTOS> DTOList = new List<CaldaVel.Models.DTOs.PRODUCTOS>();
 
             try
             {
                 foreach (PRODUCTOS item in productos)
                 {
-                    CaldaVel.Models.DTOs.PRODUCTOS producto = new CaldaVel.Models.DTOs.PRODUCTOS();
-                    producto = ParseProductoNormalToDTO(item);
+                    CaldaVel.Models.DTOs.PRODUCTOS producto = ParseProductoNormalToDTO(item);
 
 
                     DTOList.Add(producto);
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
 
 
@@ -778,7 +762,7 @@ namespace CaldaVel.BL
         {
             var stringsAndClassJSON = classJSON_y_producto.string_y_classJSON;
             String res = String.Empty;
-            string root = String.Empty;
+            string campo = String.Empty;
             int i = 0;
             try
             {
@@ -793,12 +777,12 @@ namespace CaldaVel.BL
                 {
                     foreach (KeyValuePair<string, classJSON> kvp in stringsAndClassJSON)
                     {
-                        root = kvp.Key.ToLower();
+                        campo = kvp.Key.ToLower();
 
-                        string textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault().Descripcion_usuario : "ha cambiado de {0} a {1}";
+                        string textoBaseCambio;
                         // Field names are matched without regard to case. A key with no mapping
                         // row is shown as the lowercased key.
-                        string valorCorespondiente = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, root, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : root;
+                        string descripcionCampo = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, campo, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => string.Equals(x.Nombre_campo, campo, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Descripcion_usuario : campo;
 
                         // Every entry after the first is put on its own line. A cleared value (an
                         // empty or null "nuevo") uses the "no longer" text, which takes only the field
@@ -808,12 +792,12 @@ namespace CaldaVel.BL
                             if (!string.IsNullOrEmpty(kvp.Value.nuevo))
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 1).FirstOrDefault().Descripcion_usuario : "ha cambiado de {0} a {1}";
-                                res += System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente, kvp.Value.nuevo);
+                                res += System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo, kvp.Value.nuevo);
                             }
                             else
                             {
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
-                                res += System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
+                                res += System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo);
                             }
 
                         }
@@ -825,7 +809,7 @@ namespace CaldaVel.BL
                                 textoBaseCambio = LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault() != null ? LIST_COFAWIN_MAPEO_CAMPOs.Where(x => x.id == 22).FirstOrDefault().Descripcion_usuario : "Ya no hay {0}";
                                 // When the first field was cleared, the result starts with a
                                 // newline; a changed first field does not.
-                                res = System.Environment.NewLine + string.Format(textoBaseCambio, valorCorespondiente);
+                                res = System.Environment.NewLine + string.Format(textoBaseCambio, descripcionCampo);
                             }
                             else
                             {
@@ -833,7 +817,7 @@ namespace CaldaVel.BL
                                 // The template gets the field label and the new value only. A
                                 // "{1}" placeholder is filled with the new value, and the old
                                 // value is never passed.
-                                res = string.Format(textoBaseCambio, valorCorespondiente, kvp.Value.nuevo);
+                                res = string.Format(textoBaseCambio, descripcionCampo, kvp.Value.nuevo);
                             }
 
 
@@ -847,10 +831,8 @@ namespace CaldaVel.BL
 
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
 
 
@@ -880,7 +862,7 @@ namespace CaldaVel.BL
         /// </summary>
         public static HISTORIAL_CAMBIOS_PRODUCTOS GetUltimoCambio()
         {
-            HISTORIAL_CAMBIOS_PRODUCTOS res = new HISTORIAL_CAMBIOS_PRODUCTOS();
+            HISTORIAL_CAMBIOS_PRODUCTOS res;
             using (var context = new syvodex_web_prodEntities())
             {
 
@@ -903,10 +885,8 @@ namespace CaldaVel.BL
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var msg = ex.Message;
-
             }
         }
 
@@ -929,50 +909,50 @@ namespace CaldaVel.BL
         {
             var data = new Dictionary<String, classJSON>();
 
-            classJSON_y_Producto classJSON_y_Producto = new classJSON_y_Producto();
+            classJSON_y_Producto resultado = new classJSON_y_Producto();
             if (item.cambio != "")
             {
                 data = JsonConvert.DeserializeObject<Dictionary<string, classJSON>>(item.cambio);
             }
-            classJSON_y_Producto.nomenclatorTableDTO = item;
+            resultado.nomenclatorTableDTO = item;
 
-            classJSON classJSON = new classJSON();
+            classJSON cambioPrecio = new classJSON();
 
             // Convert.ToDateTime uses the current culture to parse the stored date text.
             if(item.colFechaNuevoCambio != null && item.colFechaNuevoCambio != "" && Convert.ToDateTime(item.colFechaNuevoCambio) < DateTime.Now)
             {
-                classJSON.nuevo = item.colFechaNuevoCambio.ToString();
-                classJSON.antiguo = item.colPrecioFacturacion.ToString();
+                cambioPrecio.nuevo = item.colFechaNuevoCambio.ToString();
+                cambioPrecio.antiguo = item.colPrecioFacturacion.ToString();
 
             }
             else if (item.colPrecioFacturacion != null)
             {
-                classJSON.nuevo = item.colPrecioFacturacion.ToString();
-                classJSON.antiguo = item.colUltimoPrecio.ToString();
+                cambioPrecio.nuevo = item.colPrecioFacturacion.ToString();
+                cambioPrecio.antiguo = item.colUltimoPrecio.ToString();
 
-                if (classJSON.nuevo == classJSON.antiguo)
+                if (cambioPrecio.nuevo == cambioPrecio.antiguo)
                 {
                     if (data.Count > 0)
                     {
                         // The lookup is case-sensitive and needs the exact key
                         // "preciofacturacion". Without it the old price becomes an empty string.
                         KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                        classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
+                        cambioPrecio.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     }
                 }
                 else
                 {
                     KeyValuePair<string, classJSON> kvp = data.Where(x => x.Key.Equals("preciofacturacion")).FirstOrDefault();
-                    classJSON.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
+                    cambioPrecio.antiguo = kvp.Value != null ? kvp.Value.antiguo ?? "" : "";
                     // This writes back to the DTO, replacing the shown last price with the old
                     // value from the change JSON.
-                    item.colUltimoPrecio = classJSON.antiguo;
+                    item.colUltimoPrecio = cambioPrecio.antiguo;
                 }
             }
     
 
-            classJSON_y_Producto.string_y_classJSON = data;
-            return classJSON_y_Producto;
+            resultado.string_y_classJSON = data;
+            return resultado;
         }
 
         # region Classes: Classes used to convert JSON
