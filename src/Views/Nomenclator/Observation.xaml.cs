@@ -139,15 +139,15 @@ namespace CaldaVel.Views.Nomenclator
                                     .Replace("\n", "")
                                     .Replace("\t", "")
                                     .Replace("\r", "");
-                                string numNecesarioBarraN = respuesta.ToString();
-                                int num = 0;
+                                string textoPendiente = respuesta.ToString();
+                                int numLineas = 0;
                                 // Counts the </p> marks, plus one more if text follows the last
                                 // one. "a</p>b</p>" gives 2 and "a</p>b" gives 2. Empty text gives
                                 // 0.
-                                while (!String.IsNullOrEmpty(numNecesarioBarraN))
+                                while (!String.IsNullOrEmpty(textoPendiente))
                                 {
-                                    numNecesarioBarraN = ContieneString(numNecesarioBarraN, "</p>");
-                                    num++;
+                                    textoPendiente = TextAfterFirst(textoPendiente, "</p>");
+                                    numLineas++;
                                 }
                                 respuesta = respuesta.Replace("</p>", "\n");
                                 TextBlock tbDesc = new TextBlock();
@@ -158,7 +158,7 @@ namespace CaldaVel.Views.Nomenclator
                                 tbDesc.FontSize = 10;
                                 // Each counted line adds 15 to a base of 15, so 2 lines give a
                                 // height of 45.
-                                tbDesc.Height = 15 + (num * 15);
+                                tbDesc.Height = 15 + (numLineas * 15);
                                 tbDesc.Width = 850;
                                 tbDesc.Foreground = Brushes.Black;
                                 tbDesc.Text = respuesta;
@@ -181,7 +181,7 @@ namespace CaldaVel.Views.Nomenclator
         /// Returns the text after the first occurrence of looking. It returns null when either
         /// argument is empty or looking is absent, which ends the counting loop above.
         /// </summary>
-        public string ContieneString(string value, string looking)
+        public string TextAfterFirst(string value, string looking)
         {
             if (!string.IsNullOrEmpty(value) && !string.IsNullOrEmpty(looking) && value.Contains(looking))
             {
