@@ -23,7 +23,6 @@ namespace CaldaVel.Views.Nomenclator
         {
             InitializeComponent();
             InitializeCards();
-            InitializeComponent();
 
         }
 
@@ -38,7 +37,7 @@ namespace CaldaVel.Views.Nomenclator
         {
             try
             {
-                var Textos = new System.Collections.Generic.List<TEXTOS>();
+                System.Collections.Generic.List<TEXTOS> Textos;
                 using (var db = new syvodex_web_prodEntities())
                 {
                     // One query loads all rows. The title, description and legend groups are then
@@ -139,7 +138,7 @@ namespace CaldaVel.Views.Nomenclator
                                     .Replace("\n", "")
                                     .Replace("\t", "")
                                     .Replace("\r", "");
-                                string textoPendiente = respuesta.ToString();
+                                string textoPendiente = respuesta;
                                 int numLineas = 0;
                                 // Counts the </p> marks, plus one more if text follows the last
                                 // one. "a</p>b</p>" gives 2 and "a</p>b" gives 2. Empty text gives
