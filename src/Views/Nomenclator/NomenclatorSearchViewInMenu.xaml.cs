@@ -36,7 +36,7 @@ namespace CaldaVel.Views.Nomenclator
         public Search()
         {
             InitializeComponent();
-            InicializeComboBox();
+            InitializeComboBox();
             // The history is loaded after the combo box is set up. The first automatic selection
             // is "Sin Seleccionar", which loads no products, so nothing reads this list before it
             // is filled.
@@ -121,7 +121,7 @@ namespace CaldaVel.Views.Nomenclator
         /// </summary>
         public List<PRODUCTOS_CAMBIOS_PRECIO_mysql> ParseTo_PRODUCTOS_CAMBIOS_PRECIO_mysql(List<PRODUCTOS_CAMBIOS_PRECIO> List_PRODUCTOS_CAMBIOS_PRECIOs)
         {
-            List<PRODUCTOS_CAMBIOS_PRECIO_mysql> listtFinal = new List<PRODUCTOS_CAMBIOS_PRECIO_mysql>();
+            List<PRODUCTOS_CAMBIOS_PRECIO_mysql> listFinal = new List<PRODUCTOS_CAMBIOS_PRECIO_mysql>();
 
             if (List_PRODUCTOS_CAMBIOS_PRECIOs != null && List_PRODUCTOS_CAMBIOS_PRECIOs.Count > 0)
             {
@@ -131,11 +131,11 @@ namespace CaldaVel.Views.Nomenclator
                     pcp_mysql.cambiosPrecioFechaCambio = pcp.cambiosPrecioFechaCambio;
                     pcp_mysql.cambiosPrecioPVPIva = pcp.cambiosPrecioPVPIva;
                     pcp_mysql.codProducto = pcp.codProducto;
-                    listtFinal.Add(pcp_mysql);
+                    listFinal.Add(pcp_mysql);
                 }
             }
 
-            return listtFinal;
+            return listFinal;
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace CaldaVel.Views.Nomenclator
         /// "Sin Seleccionar" is added and selected first, so the first SelectionChanged happens
         /// before the real categories are in the list.
         /// </summary>
-        private void InicializeComboBox()
+        private void InitializeComboBox()
         {
             cbNomenclatorProductType.Items.Add("Sin Seleccionar");
             cbNomenclatorProductType.SelectedItem = cbNomenclatorProductType.Items[0];
@@ -226,10 +226,10 @@ namespace CaldaVel.Views.Nomenclator
         private void cbNomenclatorProductType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ChargeProducts();
-            inicializeVisibility();
+            initializeVisibility();
         }
 
-        private void inicializeVisibility()
+        private void initializeVisibility()
         {
             if (cbNomenclatorProductType != null && cbNomenclatorProductType.SelectedValue.ToString() != "Sin Seleccionar")
             {
@@ -555,7 +555,7 @@ namespace CaldaVel.Views.Nomenclator
 
                     var colFechaNuevoCambio_txt = "";
 
-                    var CatalogeDate_dt = (list[i].Producto.fecha_preciofacturacion.HasValue ? list[i].Producto.fecha_preciofacturacion.Value : defaultDate);
+                    var CatalogueDate_dt = (list[i].Producto.fecha_preciofacturacion.HasValue ? list[i].Producto.fecha_preciofacturacion.Value : defaultDate);
 
                     // Price changes are matched on the national code. Run this after the "NO
                     // INFORMADO" defaults, because a missing code has already been replaced by
@@ -578,7 +578,7 @@ namespace CaldaVel.Views.Nomenclator
                                 colUltimoPrecio_txt = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
                             }
                         }
-                        else if (CatalogeDate_dt > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
+                        else if (CatalogueDate_dt > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
                         {
                             colUltimoPrecio_txt = list[i].Producto.preciofacturacion.HasValue ? list[i].Producto.preciofacturacion.ToString() : "";
                         }
