@@ -66,9 +66,7 @@ namespace CaldaVel.Views.Nomenclator
                         list_productos = list_productos.Where(x => x.idCategoria.Equals(idCategoria)).ToList();
                         List<PRODUCTOS_CAMBIOS_PRECIO_mysql> List_productos_cambios_precio = mySqlConnection.ChargeProductosCambiosPrecio();
 
-                        List<NomenclatorTableDTO> list = new List<NomenclatorTableDTO>();
-
-                        list = nomenclatorBL.mapperNomenclatorTable_ofSearch(list_productos, selected, null);
+                        List<NomenclatorTableDTO> list = nomenclatorBL.mapperNomenclatorTable_ofSearch(list_productos, selected, null);
                         // The rules must run before the filters, because the filters match on
                         // columns the rules fill in, such as colPrecioFacturacion and "NO
                         // INFORMADO".
@@ -200,7 +198,7 @@ namespace CaldaVel.Views.Nomenclator
                     {
                         if (category != null && category.idCategoria != 0 && !string.IsNullOrEmpty(category.nombre))
                         {
-                            cbNomenclatorProductType.Items.Add(category.nombre.ToString());
+                            cbNomenclatorProductType.Items.Add(category.nombre);
                         }
                     }
                 }
@@ -587,23 +585,20 @@ namespace CaldaVel.Views.Nomenclator
                             colUltimoPrecio_txt = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[0].cambiosPrecioPVPIva.ToString() : "";
                         }
 
-                        DateTime fecha_corte_precio_anterior = FECHA_CORTE_PENULTIMO_PRECIO;
-
                         // Only history entries newer than the penultimate-price cutoff count,
                         // newest first. The cutoff is read once, when the class is first used, so
                         // it does not move while the screen stays open.
-                        List<HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x=>x.codesp.Equals(Cambios_precio_este_item[0].codProducto) && x.fecha > fecha_corte_precio_anterior).OrderByDescending(x=>x.fecha).ToList();
+                        List<HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x=>x.codesp.Equals(Cambios_precio_este_item[0].codProducto) && x.fecha > FECHA_CORTE_PENULTIMO_PRECIO).OrderByDescending(x=>x.fecha).ToList();
 
                         if (LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item.Count > 0)
                         {
                             Dictionary<string, NomenclatorBL.classJSON> result_general = new Dictionary<string, NomenclatorBL.classJSON>();
                             foreach (HISTORIAL_CAMBIOS_PRODUCTOS historial in LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item)
                             {
-                                var cambios_del_dia = historial.cambios;
                                 // Each history row stores one day's changes as a JSON object keyed
                                 // by field name. An empty or malformed value throws, and the catch
                                 // below skips the rest of this item's rules.
-                                Dictionary<string, NomenclatorBL.classJSON> result = JsonConvert.DeserializeObject<Dictionary<string, NomenclatorBL.classJSON>>(cambios_del_dia);
+                                Dictionary<string, NomenclatorBL.classJSON> result = JsonConvert.DeserializeObject<Dictionary<string, NomenclatorBL.classJSON>>(historial.cambios);
                                 foreach(KeyValuePair<string, NomenclatorBL.classJSON> cambio in result)
                                 {
                                     // Entries are visited newest first, so the first value seen
