@@ -171,16 +171,16 @@ namespace CaldaVel.Views.Nomenclator
         }
 
         /// <summary>
-        /// The parameter shadows the field. Reassigning it here never changes the stored full list.
+        /// Reassigning the parameter here never changes the stored full list in resultados.
         /// </summary>
-        private void ChargeProducts(List<NomenclatorTableDTO> resultados)
+        private void ChargeProducts(List<NomenclatorTableDTO> productos)
         {
             try
             {
                 // An empty selectedItem matches no case in ProcessRules, so only the general rules
                 // after the switch run.
-                resultados = ProcessRules(resultados, "");
-                resultadosAux = ApplyFilters(resultados);
+                productos = ProcessRules(productos, "");
+                resultadosAux = ApplyFilters(productos);
 
                 // A new List instance is assigned each time, so the grid rebinds fully rather than
                 // tracking changes.
@@ -203,7 +203,7 @@ namespace CaldaVel.Views.Nomenclator
 
                 labelCount.Visibility = Visibility.Visible;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
         }
@@ -470,7 +470,7 @@ namespace CaldaVel.Views.Nomenclator
                     }
 
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
                 }
             }
