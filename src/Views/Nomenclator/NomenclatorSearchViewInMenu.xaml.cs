@@ -36,7 +36,7 @@ namespace CaldaVel.Views.Nomenclator
         public Search()
         {
             InitializeComponent();
-            InicializeComboBox();
+            InitializeComboBox();
             // The history is loaded after the combo box is set up. The first automatic selection
             // is "Sin Seleccionar", which loads no products, so nothing reads this list before it
             // is filled.
@@ -66,9 +66,7 @@ namespace CaldaVel.Views.Nomenclator
                         list_productos = list_productos.Where(x => x.idCategoria.Equals(idCategoria)).ToList();
                         List<PRODUCTOS_CAMBIOS_PRECIO_mysql> List_productos_cambios_precio = mySqlConnection.ChargeProductosCambiosPrecio();
 
-                        List<NomenclatorTableDTO> list = new List<NomenclatorTableDTO>();
-
-                        list = nomenclatorBL.mapperNomenclatorTable_ofSearch(list_productos, selected, null);
+                        List<NomenclatorTableDTO> list = nomenclatorBL.mapperNomenclatorTable_ofSearch(list_productos, selected, null);
                         // The rules must run before the filters, because the filters match on
                         // columns the rules fill in, such as colPrecioFacturacion and "NO
                         // INFORMADO".
@@ -121,7 +119,7 @@ namespace CaldaVel.Views.Nomenclator
         /// </summary>
         public List<PRODUCTOS_CAMBIOS_PRECIO_mysql> ParseTo_PRODUCTOS_CAMBIOS_PRECIO_mysql(List<PRODUCTOS_CAMBIOS_PRECIO> List_PRODUCTOS_CAMBIOS_PRECIOs)
         {
-            List<PRODUCTOS_CAMBIOS_PRECIO_mysql> listtFinal = new List<PRODUCTOS_CAMBIOS_PRECIO_mysql>();
+            List<PRODUCTOS_CAMBIOS_PRECIO_mysql> listFinal = new List<PRODUCTOS_CAMBIOS_PRECIO_mysql>();
 
             if (List_PRODUCTOS_CAMBIOS_PRECIOs != null && List_PRODUCTOS_CAMBIOS_PRECIOs.Count > 0)
             {
@@ -131,11 +129,11 @@ namespace CaldaVel.Views.Nomenclator
                     pcp_mysql.cambiosPrecioFechaCambio = pcp.cambiosPrecioFechaCambio;
                     pcp_mysql.cambiosPrecioPVPIva = pcp.cambiosPrecioPVPIva;
                     pcp_mysql.codProducto = pcp.codProducto;
-                    listtFinal.Add(pcp_mysql);
+                    listFinal.Add(pcp_mysql);
                 }
             }
 
-            return listtFinal;
+            return listFinal;
         }
 
         /// <summary>
@@ -183,7 +181,7 @@ namespace CaldaVel.Views.Nomenclator
         /// "Sin Seleccionar" is added and selected first, so the first SelectionChanged happens
         /// before the real categories are in the list.
         /// </summary>
-        private void InicializeComboBox()
+        private void InitializeComboBox()
         {
             cbNomenclatorProductType.Items.Add("Sin Seleccionar");
             cbNomenclatorProductType.SelectedItem = cbNomenclatorProductType.Items[0];
@@ -200,7 +198,7 @@ namespace CaldaVel.Views.Nomenclator
                     {
                         if (category != null && category.idCategoria != 0 && !string.IsNullOrEmpty(category.nombre))
                         {
-                            cbNomenclatorProductType.Items.Add(category.nombre.ToString());
+                            cbNomenclatorProductType.Items.Add(category.nombre);
                         }
                     }
                 }
@@ -226,10 +224,10 @@ namespace CaldaVel.Views.Nomenclator
         private void cbNomenclatorProductType_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
             ChargeProducts();
-            inicializeVisibility();
+            initializeVisibility();
         }
 
-        private void inicializeVisibility()
+        private void initializeVisibility()
         {
             if (cbNomenclatorProductType != null && cbNomenclatorProductType.SelectedValue.ToString() != "Sin Seleccionar")
             {
@@ -555,7 +553,7 @@ namespace CaldaVel.Views.Nomenclator
 
                     var colFechaNuevoCambio_txt = "";
 
-                    var CatalogeDate_dt = (list[i].Producto.fecha_preciofacturacion.HasValue ? list[i].Producto.fecha_preciofacturacion.Value : defaultDate);
+                    var CatalogueDate_dt = (list[i].Producto.fecha_preciofacturacion.HasValue ? list[i].Producto.fecha_preciofacturacion.Value : defaultDate);
 
                     // Price changes are matched on the national code. Run this after the "NO
                     // INFORMADO" defaults, because a missing code has already been replaced by
@@ -578,7 +576,7 @@ namespace CaldaVel.Views.Nomenclator
                                 colUltimoPrecio_txt = Cambios_precio_este_item[1].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[1].cambiosPrecioPVPIva.Value.ToString() : "";
                             }
                         }
-                        else if (CatalogeDate_dt > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
+                        else if (CatalogueDate_dt > Cambios_precio_este_item[0].cambiosPrecioFechaCambio)
                         {
                             colUltimoPrecio_txt = list[i].Producto.preciofacturacion.HasValue ? list[i].Producto.preciofacturacion.ToString() : "";
                         }
@@ -587,23 +585,20 @@ namespace CaldaVel.Views.Nomenclator
                             colUltimoPrecio_txt = Cambios_precio_este_item[0].cambiosPrecioPVPIva.HasValue ? Cambios_precio_este_item[0].cambiosPrecioPVPIva.ToString() : "";
                         }
 
-                        DateTime fecha_corte_precio_anterior = FECHA_CORTE_PENULTIMO_PRECIO;
-
                         // Only history entries newer than the penultimate-price cutoff count,
                         // newest first. The cutoff is read once, when the class is first used, so
                         // it does not move while the screen stays open.
-                        List<HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x=>x.codesp.Equals(Cambios_precio_este_item[0].codProducto) && x.fecha > fecha_corte_precio_anterior).OrderByDescending(x=>x.fecha).ToList();
+                        List<HISTORIAL_CAMBIOS_PRODUCTOS> LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item = LIST_HISTORIAL_CAMBIOS_PRODUCTOs.Where(x=>x.codesp.Equals(Cambios_precio_este_item[0].codProducto) && x.fecha > FECHA_CORTE_PENULTIMO_PRECIO).OrderByDescending(x=>x.fecha).ToList();
 
                         if (LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item.Count > 0)
                         {
                             Dictionary<string, NomenclatorBL.classJSON> result_general = new Dictionary<string, NomenclatorBL.classJSON>();
                             foreach (HISTORIAL_CAMBIOS_PRODUCTOS historial in LIST_HISTORIAL_CAMBIOS_PRODUCTOs_Item)
                             {
-                                var cambios_del_dia = historial.cambios;
                                 // Each history row stores one day's changes as a JSON object keyed
                                 // by field name. An empty or malformed value throws, and the catch
                                 // below skips the rest of this item's rules.
-                                Dictionary<string, NomenclatorBL.classJSON> result = JsonConvert.DeserializeObject<Dictionary<string, NomenclatorBL.classJSON>>(cambios_del_dia);
+                                Dictionary<string, NomenclatorBL.classJSON> result = JsonConvert.DeserializeObject<Dictionary<string, NomenclatorBL.classJSON>>(historial.cambios);
                                 foreach(KeyValuePair<string, NomenclatorBL.classJSON> cambio in result)
                                 {
                                     // Entries are visited newest first, so the first value seen
