@@ -101,7 +101,7 @@ namespace CaldaVel
       abrirVentana(null, null);
     }
 
-    private void _notifyIcon_DoubleClick(object Sender, EventArgs e)
+    private void _notifyIcon_DoubleClick(object sender, EventArgs e)
     {
     }
 

@@ -16,7 +16,7 @@ namespace CaldaVel
         /// True means closing this window ends the whole application. It is cleared just before
         /// handing over to Main.
         /// </summary>
-        private bool closing;
+        private bool exitOnClose;
         public Login()
         {
             InitializeComponent();
@@ -25,7 +25,7 @@ namespace CaldaVel
             lbTitle.Content = txt.ToUpper();
 
             lbError.Visibility = Visibility.Hidden;
-            closing = true;
+            exitOnClose = true;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace CaldaVel
                 {
                     // Any failure of the central query is treated as being offline. The local
                     // check reads controls, so it runs on the UI thread.
-                    this.Dispatcher.Invoke(() => ConectionOffLine());
+                    this.Dispatcher.Invoke(() => ConnectionOffLine());
                     noInternet= true;
                     Logger.Log(ex, "MySql");
                 }
@@ -131,17 +131,17 @@ namespace CaldaVel
                     loginOK = true;
                     // The local copy is keyed by the same code and encrypted password. A first
                     // sign-in on this machine creates it, marked as logged in.
-                    L_USUARIOS newUser = syvodexEntityLocal.L_USUARIOS.Where(x => x.pass == pass && x.idContactoNavision == userID).FirstOrDefault();
-                    if (newUser == null)
+                    L_USUARIOS localUser = syvodexEntityLocal.L_USUARIOS.Where(x => x.pass == pass && x.idContactoNavision == userID).FirstOrDefault();
+                    if (localUser == null)
                     {
                         // Invoke is synchronous, so the local context created on this thread is
                         // never used by two threads at once.
                         this.Dispatcher.Invoke(
                                         () =>
                                         {
-                                            newUser = Tools.parseUsuario(loginUsr);
-                                            newUser.isLoggued = true;
-                                            syvodexEntityLocal.L_USUARIOS.Add(newUser);
+                                            localUser = Tools.parseUsuario(loginUsr);
+                                            localUser.isLoggued = true;
+                                            syvodexEntityLocal.L_USUARIOS.Add(localUser);
                                             syvodexEntityLocal.SaveChanges();
                                         }
                                     );
@@ -151,7 +151,7 @@ namespace CaldaVel
                         this.Dispatcher.Invoke(
                                         () =>
                                         {
-                                            Tools.ActivateUser(newUser, syvodexEntityLocal);
+                                            Tools.ActivateUser(localUser, syvodexEntityLocal);
                                         }
                                     );
                     }
@@ -159,7 +159,7 @@ namespace CaldaVel
                     Tools.UpdateDate(loginUsr.idContactoNavision);
 
                     // Cleared before Close so Window_Closing does not shut the application down.
-                    closing = false;
+                    exitOnClose = false;
                     this.Dispatcher.Invoke(
                         () =>
                         {
@@ -193,14 +193,14 @@ namespace CaldaVel
         /// Offline sign-in against the local copy, matching the typed code as text against pin.
         /// With no match it does nothing, and the caller shows the error.
         /// </summary>
-        private void ConectionOffLine()
+        private void ConnectionOffLine()
         {
             var syvodexEntityLocal = new COFALOCALEntities();
             string pass = Tools.Encrypt(passwordBox.Password);
             L_USUARIOS user = syvodexEntityLocal.L_USUARIOS.Where(x => x.pass == pass && x.pin == tbUser.Text).FirstOrDefault();
             if (user != null)
             {
-                closing = false;
+                exitOnClose = false;
                 Tools.ActivateUser(user, syvodexEntityLocal);
                 Views.Main mainwindow = new Views.Main();
                 mainwindow.Show();
@@ -213,7 +213,7 @@ namespace CaldaVel
             base.OnClosed(e);
             // Any close while this is still true, such as the user dismissing the window, exits
             // the process.
-            if (closing)
+            if (exitOnClose)
             {
                System.Windows.Application.Current.Shutdown();
               System.Diagnostics.Process.GetCurrentProcess().Kill();
