@@ -56,7 +56,7 @@ namespace CaldaVel
                     }
                     else
                     {
-                        Models.prod.CONTACTOS_NAVISION user = new Models.prod.CONTACTOS_NAVISION();
+                        Models.prod.CONTACTOS_NAVISION user;
                         using (Models.prod.syvodex_web_prodEntities syvodex = new Models.prod.syvodex_web_prodEntities())
                         {
                             user = syvodex.CONTACTOS_NAVISION.Where(x => x.idContactoNavision == usuario.idContactoNavision).FirstOrDefault();
