@@ -28,7 +28,7 @@ namespace CaldaVel.Views
         public double myHeight { get; set; }
 
         private double totalOpenHeight = Tools.getTotalHeight();
-        private double closeHeight = 225;
+        private double closeHeight = Constants.closeHeight;
         private Brush activeColor = (SolidColorBrush)new BrushConverter().ConvertFrom("#EAEAEA");
         private Brush inactiveColor = Brushes.White;
 
@@ -59,15 +59,15 @@ namespace CaldaVel.Views
                 UiUpdate();
 
                 //Notificaciones toast de los cambios de productos posteriores a la fecha de corte
-                DateTime Fecha_corte_Toast = NomenclatorBL.Fecha_corte_Toast();
-                HISTORIAL_CAMBIOS_PRODUCTOS HistorialCambiosProductos = NomenclatorBL.GetUltimoCambio();
-                if (HistorialCambiosProductos != null)
+                DateTime fechaCorteToast = NomenclatorBL.Fecha_corte_Toast();
+                HISTORIAL_CAMBIOS_PRODUCTOS ultimoCambio = NomenclatorBL.GetUltimoCambio();
+                if (ultimoCambio != null)
                 {
-                    if (HistorialCambiosProductos.fecha != null)
+                    if (ultimoCambio.fecha != null)
                     {
-                        if (Fecha_corte_Toast < HistorialCambiosProductos.fecha)
+                        if (fechaCorteToast < ultimoCambio.fecha)
                         {
-                            NomenclatorBL.GetToastNotifications(Fecha_corte_Toast);
+                            NomenclatorBL.GetToastNotifications(fechaCorteToast);
                         }
                     }
                 }
@@ -128,7 +128,7 @@ namespace CaldaVel.Views
             //Obtenemos la versión de las preguntas frecuentes 
             //Si han cambiado respecto a la que tenemos actualmente, las actualizamos
             //Si no han sido actualizadas anteriormente obtenemos los datos antes de mostrar la ventana
-            if (Tools.UpdatePreguntasFrecuentes(Tools.obtainPreguntasFrecuentesFromMysql(5)))
+            if (Tools.UpdatePreguntasFrecuentes(Tools.obtainPreguntasFrecuentesFromMysql(Constants.CategoriaGeneralidades)))
             {
                 Tools.InsertLastUpdate();
             }
@@ -199,7 +199,7 @@ namespace CaldaVel.Views
                 error.Show();
             }
 
-            changeScreen(new CaldaVel.Views.TestCovid.New(), new CaldaVel.Views.TestCovid.Index());
+            changeScreen(new TestCovid.New(), new TestCovid.Index());
             thisButtonInactive(btDudas);
             thisButtonInactive(btConexion);
             thisButtonInactive(btDispensacion);
