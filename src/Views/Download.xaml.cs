@@ -21,7 +21,7 @@ namespace CaldaVel.Views
 
         Stopwatch sw = new Stopwatch();
 
-        public Download(C_COFAWIN SyvodexVersion)
+        public Download(C_COFAWIN syvodexVersion)
         {
             InitializeComponent();
 
@@ -41,13 +41,11 @@ namespace CaldaVel.Views
                 Directory.CreateDirectory(basePath);
             }
 
-            string version = SyvodexVersion.Version.ToString().Replace(",", ".");
+            string version = syvodexVersion.Version.ToString().Replace(",", ".");
             //Nombre del instalador a descargar
             this.FullFile = basePath + "\\" + "CaldaVel_" + version + ".exe";
 
-            string urlAddress = SyvodexVersion.link;
-
-            DownloadFile(urlAddress, FullFile);
+            DownloadFile(syvodexVersion.link, FullFile);
             lbVersion.Content += version;
         }
         //Download installer to the updates folder
