@@ -32,7 +32,7 @@ namespace CaldaVel.Views.Conexion
             this.ScrollV.Height = this.myHeight - 0;
             this.Grid.Height = this.myHeight - 20;
 
-            ListToDatagrid(HistoryClass.getListHistoryClass(2));
+            ListToDatagrid(HistoryClass.getListHistoryClass(Constants.TipoNoConexion));
         }
 
         public void ListToDatagrid(List<HistoryClass> myList)

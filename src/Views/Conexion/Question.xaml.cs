@@ -123,8 +123,8 @@ namespace CaldaVel.Views.Conexion
                 // Both records are built from the form before validation runs, so they hold the
                 // field values at the moment of the click; type 2 is the kind of question this
                 // view saves and lists.
-                Models.prod.CONSULTAS_DUDAS consultaProd = setConsultasProd(2);
-                Models.local.L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(2);
+                Models.prod.CONSULTAS_DUDAS consultaProd = setConsultasProd(Constants.TipoNoConexion);
+                Models.local.L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(Constants.TipoNoConexion);
                 // Captured by both background delegates; read on the UI thread only after the
                 // worker completes.
                 bool enviado = true;

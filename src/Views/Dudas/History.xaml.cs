@@ -29,7 +29,7 @@ namespace CaldaVel.Views.Dudas
             this.Grid.Height = this.myHeight - 20;
             // The list is loaded after the sync above, so it includes any queries that were just
             // synchronised.
-            ListToDatagrid(HistoryClass.getListHistoryClass((short)1));
+            ListToDatagrid(HistoryClass.getListHistoryClass(Constants.TipoDudaIncidencia));
         }
 
 

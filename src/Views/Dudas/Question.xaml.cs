@@ -85,10 +85,10 @@ namespace CaldaVel.Views.Dudas
                 COFALOCALEntities db1 = new COFALOCALEntities();
                 // Both records are built here on the UI thread because they read the controls, and
                 // the worker cannot touch controls.
-                CONSULTAS_DUDAS consultaProd = setConsultasProd(1);
+                CONSULTAS_DUDAS consultaProd = setConsultasProd(Constants.TipoDudaIncidencia);
                 // The local record first gets a provisional id. It is replaced by the server id
                 // only if the server insert succeeds.
-                L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(1);
+                L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(Constants.TipoDudaIncidencia);
 
                 string error = TextError.ConsultaOK;
 
