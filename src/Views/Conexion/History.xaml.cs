@@ -55,10 +55,10 @@ namespace CaldaVel.Views.Conexion
             int lines = item.consulta.Count(f => f == '\n');
             // Estimates about 110 characters per 20-unit line, e.g. 250 characters gives (2 + 1) *
             // 20 = 60. The scroll area is capped at 400, reached from 2200 characters.
-            int caracteres = (int)(item.consulta.Length / 110 + 1) * 20;
-            popUp.scConsulta.Height = (caracteres > 400) ? 400 : caracteres;
+            int altura = (item.consulta.Length / 110 + 1) * 20;
+            popUp.scConsulta.Height = (altura > 400) ? 400 : altura;
             // Each newline adds 5 units, e.g. 60 with 3 newlines gives 75.
-            popUp.txConsulta.Height = (int)(caracteres + lines*5);
+            popUp.txConsulta.Height = altura + lines*5;
 
             // Topmost keeps the dialog above the main window. Show is non-modal, so several
             // dialogs can be open at once.

@@ -31,7 +31,7 @@ namespace CaldaVel.Views.Conexion
             // Shown as the pharmacy number while there is no connection; if the second connection
             // check fails, it stays only in this variable and never reaches a label.
             string numFarmacia = "Sin Conexión";
-            Models.prod.CONTACTOS_NAVISION contactoNav = new Models.prod.CONTACTOS_NAVISION();
+            Models.prod.CONTACTOS_NAVISION contactoNav;
             if (Tools.OKConnection())
             {
                 this.btnEnviar.IsEnabled = true;
@@ -233,8 +233,8 @@ namespace CaldaVel.Views.Conexion
             parentWindow.closeView();
 
             // Clearing the parent content removes this view from the tree.
-            ContentControl parentWindow1 = (ContentControl)this.Parent;
-            parentWindow1.Content = null;
+            ContentControl parentControl = (ContentControl)this.Parent;
+            parentControl.Content = null;
         }
         private void disabledAllInputs()
         {
