@@ -45,20 +45,20 @@ namespace CaldaVel.Views.Dispensacion
             if (this.myDataGrid.SelectedItem == null) return;
          
             // The grid is bound to a List of HistoryClass, so every row casts to that type.
-            HistoryClass historyClass = (HistoryClass)this.myDataGrid.SelectedItem;
-            ShowQuestionDialog histData = new ShowQuestionDialog
+            HistoryClass thisRow = (HistoryClass)this.myDataGrid.SelectedItem;
+            ShowQuestionDialog dialogo = new ShowQuestionDialog
             {
-                txConsulta = { Text = historyClass.consulta },
-                txEnviada = { Text = historyClass.enviado },
-                txFecha = { Text = historyClass.fecha },
-                txDisp = { Text = historyClass.comprobadaDispensacion },
-                txFechaDisp = { Text = historyClass.fechaHoraDispensacion },
-                txSIP = { Text = historyClass.sip },
-                txCodigos = { Text = historyClass.codigoProducto },
+                txConsulta = { Text = thisRow.consulta },
+                txEnviada = { Text = thisRow.enviado },
+                txFecha = { Text = thisRow.fecha },
+                txDisp = { Text = thisRow.comprobadaDispensacion },
+                txFechaDisp = { Text = thisRow.fechaHoraDispensacion },
+                txSIP = { Text = thisRow.sip },
+                txCodigos = { Text = thisRow.codigoProducto },
                 Topmost = true,
             };
-            histData.Activate();
-            histData.Show();
+            dialogo.Activate();
+            dialogo.Show();
         }
     }
 }

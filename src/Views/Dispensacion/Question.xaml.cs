@@ -91,9 +91,9 @@ namespace CaldaVel.Views.Dispensacion
                 string error = "";
                 // Validation runs after the entities are built, so their values come from the same
                 // unvalidated input.
-                string someError = this.formValidator();
+                string validacion = this.formValidator();
                 bool enviado = true;
-                if (string.IsNullOrEmpty(someError))
+                if (string.IsNullOrEmpty(validacion))
                 {
                     lbError.Content = "";
                     loadingImg.Visibility = Visibility.Visible;
@@ -127,11 +127,10 @@ namespace CaldaVel.Views.Dispensacion
                                 // local row then copies.
                                 using (syvodex_web_prodEntities dbp = new syvodex_web_prodEntities())
                                 {
-                                    CONSULTAS_DISPENSACION consultaProd2 = consultaProd;
-                                    dbp.CONSULTAS_DISPENSACION.Attach(consultaProd2);
-                                    consultaProd2.isSended = enviado;
+                                    dbp.CONSULTAS_DISPENSACION.Attach(consultaProd);
+                                    consultaProd.isSended = enviado;
                                     consultaLocal.idConsulta = consultaProd.idConsulta;
-                                    consultaProd2.emailEnviado = false;
+                                    consultaProd.emailEnviado = false;
                                     dbp.SaveChanges();
                                 }
                             }
@@ -176,9 +175,9 @@ namespace CaldaVel.Views.Dispensacion
                 {
                     // On validation failure no worker starts and the form stays editable for
                     // correction.
-                    atError.Text = someError;
+                    atError.Text = validacion;
                     lbError.Visibility = Visibility.Visible;
-                    error = someError;
+                    error = validacion;
                 }
             }
 
