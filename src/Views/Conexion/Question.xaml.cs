@@ -201,7 +201,6 @@ namespace CaldaVel.Views.Conexion
                             loadingImg.Visibility = Visibility.Collapsed;
                             lbError.Content = error;
                             atError.Text = error;
-                            loadingImg.Visibility = Visibility.Collapsed;
                             lbError.Visibility = Visibility.Visible;
                             dbl.Dispose();
                             // Adds a second handler to the same button, which now reads "Cerrar":

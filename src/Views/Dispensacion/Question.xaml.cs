@@ -156,7 +156,6 @@ namespace CaldaVel.Views.Dispensacion
                         loadingImg.Visibility = Visibility.Collapsed;
                         lbError.Content = error;
                         atError.Text = error;
-                        loadingImg.Visibility = Visibility.Collapsed;
                         lbError.Visibility = Visibility.Visible;
 
                         dbl.Dispose();

@@ -167,7 +167,6 @@ namespace CaldaVel.Views.Dudas
                         this.loadingImg.Visibility = Visibility.Hidden;
                         this.lbError.Content = "";
                         this.atError.Text = error;
-                        this.loadingImg.Visibility = Visibility.Hidden;
                         this.lbError.Visibility = Visibility.Visible;
                         db1.Dispose();
 
