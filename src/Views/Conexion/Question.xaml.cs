@@ -31,7 +31,7 @@ namespace CaldaVel.Views.Conexion
             // Shown as the pharmacy number while there is no connection; if the second connection
             // check fails, it stays only in this variable and never reaches a label.
             string numFarmacia = "Sin Conexión";
-            Models.prod.CONTACTOS_NAVISION contactoNav = new Models.prod.CONTACTOS_NAVISION();
+            Models.prod.CONTACTOS_NAVISION contactoNav;
             if (Tools.OKConnection())
             {
                 this.btnEnviar.IsEnabled = true;
@@ -123,8 +123,8 @@ namespace CaldaVel.Views.Conexion
                 // Both records are built from the form before validation runs, so they hold the
                 // field values at the moment of the click; type 2 is the kind of question this
                 // view saves and lists.
-                Models.prod.CONSULTAS_DUDAS consultaProd = setConsultasProd(2);
-                Models.local.L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(2);
+                Models.prod.CONSULTAS_DUDAS consultaProd = setConsultasProd(Constants.TipoNoConexion);
+                Models.local.L_CONSULTAS_DUDAS consultaLocal = setConsultasLocal(Constants.TipoNoConexion);
                 // Captured by both background delegates; read on the UI thread only after the
                 // worker completes.
                 bool enviado = true;
@@ -201,7 +201,6 @@ namespace CaldaVel.Views.Conexion
                             loadingImg.Visibility = Visibility.Collapsed;
                             lbError.Content = error;
                             atError.Text = error;
-                            loadingImg.Visibility = Visibility.Collapsed;
                             lbError.Visibility = Visibility.Visible;
                             dbl.Dispose();
                             // Adds a second handler to the same button, which now reads "Cerrar":
@@ -233,8 +232,8 @@ namespace CaldaVel.Views.Conexion
             parentWindow.closeView();
 
             // Clearing the parent content removes this view from the tree.
-            ContentControl parentWindow1 = (ContentControl)this.Parent;
-            parentWindow1.Content = null;
+            ContentControl parentControl = (ContentControl)this.Parent;
+            parentControl.Content = null;
         }
         private void disabledAllInputs()
         {
