@@ -48,13 +48,13 @@ namespace CaldaVel.Views.Peticiones
             int inicio = peticion.sidPeticion.IndexOf("_") + 1;
             int longitud = peticion.sidPeticion.Length - inicio;
             string idTexto = peticion.sidPeticion.Substring(inicio, longitud);
-            long longidPeticion = Convert.ToInt64(idTexto);
-            dialog.txIdpeticion.Text = "#" + peticion.sidPeticion.ToString();
+            long idPeticion = Convert.ToInt64(idTexto);
+            dialog.txIdpeticion.Text = "#" + peticion.sidPeticion;
             dialog.txAlmacen.Text = peticion.almacen;
             // Lines and products are matched by id in memory. SingleOrDefault throws on duplicate
             // ids and gives null for a missing product, whose number and description stay empty.
             List<L_PETICIONES_PRODUCTOS> productos = Tools.getProducts();
-            List<L_PETICIONES_LINEAS> lineas = db.L_PETICIONES_LINEAS.Where(x => x.idPeticion == longidPeticion).ToList();
+            List<L_PETICIONES_LINEAS> lineas = db.L_PETICIONES_LINEAS.Where(x => x.idPeticion == idPeticion).ToList();
             string articulos = "";
             foreach (L_PETICIONES_LINEAS item in lineas)
             {
