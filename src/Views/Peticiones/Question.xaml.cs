@@ -96,7 +96,7 @@ namespace CaldaVel.Views.Peticiones
          */
         public void chargeAlmacenes()
         {
-            var myList = new List<ALMACENES>();
+            List<ALMACENES> myList;
             using (var ctx = new syvodex_web_prodEntities())
             {
                 myList = ctx.ALMACENES.ToList();
@@ -287,7 +287,7 @@ namespace CaldaVel.Views.Peticiones
 
         public static List<ProductDTO> GetProductos()
         {
-            var myData = new List<ProductDTO>();
+            List<ProductDTO> myData;
 
             using (var context = new syvodex_web_prodEntities())
             {
@@ -318,21 +318,19 @@ namespace CaldaVel.Views.Peticiones
                 // The whole field as it reads with the typed character. Typing 6 with multiplo 3
                 // sets the quantity to 6, and 15 sets it to 15, but 5 sets it to 0. Values that are
                 // not a multiple of multiplo fall back to 0.
-                int.TryParse(box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text), out int take);
+                int.TryParse(box.Text.Remove(box.SelectionStart, box.SelectionLength).Insert(box.SelectionStart, e.Text), out int cantidad);
 
                 var myList = (List<ProductDTO>)myDataGrid.Items.SourceCollection;
-                var mine = myList.Find(x => x.idProduct.ToString() == idProduct.ToString());
+                var producto = myList.Find(x => x.idProduct.ToString() == idProduct.ToString());
 
-                if (take % mine.multiplo == 0)
+                if (cantidad % producto.multiplo == 0)
                 {
-                    mine.cantidad = take;
+                    producto.cantidad = cantidad;
                 }
                 else
                 {
-                    mine.cantidad = 0;
+                    producto.cantidad = 0;
                 }
-
-                myList.Find(x => x.idProduct.ToString() == idProduct.ToString()).cantidad = mine.cantidad;
 
                 List<ProductDTO> list = new List<ProductDTO>();
                 foreach (var mirow in myList)
@@ -354,20 +352,18 @@ namespace CaldaVel.Views.Peticiones
             var btnClck = ((Button)sender).Name;
 
             var myList = (List<ProductDTO>)myDataGrid.Items.SourceCollection;
-            var mine = myList.Find(x => x.idProduct.ToString() == idProduct.ToString());
+            var producto = myList.Find(x => x.idProduct.ToString() == idProduct.ToString());
 
             if (btnClck.Contains("Min"))
             {
                 // Subtracts one multiplo only while the quantity is positive, so it stays at or
                 // above zero when quantities are kept as multiples.
-                mine.cantidad = mine.cantidad > 0 ? mine.cantidad -= mine.multiplo : mine.cantidad = 0;
+                producto.cantidad = producto.cantidad > 0 ? producto.cantidad - producto.multiplo : 0;
             }
             else
             {
-                mine.cantidad += mine.multiplo;
+                producto.cantidad += producto.multiplo;
             }
-
-            myList.Find(x => x.idProduct.ToString() == idProduct.ToString()).cantidad = mine.cantidad;
 
             List<ProductDTO> list = new List<ProductDTO>();
             foreach (var mirow in myList)
