@@ -15,7 +15,6 @@ namespace CaldaVel.Views.TestCovid
     {
         private L_USUARIOS userLogged;
         private CONTACTOS_NAVISION farmaciaLogged;
-        private bool changeUp;
         private MySQLConnectionByQuery mysql;
         private readonly TestCovidManager testCovidManager = new TestCovidManager();
         private string codigoFarmacia = "";
@@ -50,8 +49,7 @@ namespace CaldaVel.Views.TestCovid
                             // under three digits makes Substring throw, and the catch then uses
                             // the whole id, e.g. 7 gives "7".
                             int longitud = farmaciaLogged.idContactoNavision.ToString().Length;
-                            string codigo = farmaciaLogged.idContactoNavision.ToString().Substring(longitud - 3, 3);
-                            codigoFarmacia = codigo;
+                            codigoFarmacia = farmaciaLogged.idContactoNavision.ToString().Substring(longitud - 3, 3);
                         }
                         catch (Exception)
                         {
@@ -248,7 +246,7 @@ namespace CaldaVel.Views.TestCovid
             {
                 if (tbSIPTestCovid.Text.Length >= 14 && tbSIPTestCovid.Text.Length <= 15)
                 {
-                    codigoBarras = tbSIPTestCovid.Text.ToString();
+                    codigoBarras = tbSIPTestCovid.Text;
                     tbSIPTestCovid.Text = testCovidManager.GetSipByBarCode(codigoBarras);
                     tbFechaExpediciónSIPTestCovid.Text = testCovidManager.GetDateByBarcode(codigoBarras);
                 }
