@@ -16,7 +16,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Job 13: the error log and its alert mail (Utils/Logger, Tools.SendNBEmail, Utils/Mail).
+    /// The error log and its alert mail (Utils/Logger, Tools.SendNBEmail, Utils/Mail).
     /// </summary>
     public class AlertTests
     {

@@ -10,7 +10,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Job 12: recent catalogue changes (Views/Nomenclator/changes), their texts, and the change
+    /// Recent catalogue changes (Views/Nomenclator/changes), their texts, and the change
     /// toast of the main window (Views/Main).
     /// </summary>
     [SpanishCulture]

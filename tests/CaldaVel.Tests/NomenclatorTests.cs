@@ -11,7 +11,7 @@ using Prod = CaldaVel.Models.prod;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Job 11: catalogue search (Views/Nomenclator/NomenclatorSearchViewInMenu, class Search).
+    /// Catalogue search (Views/Nomenclator/NomenclatorSearchViewInMenu, class Search).
     /// </summary>
     [SpanishCulture]
     public class NomenclatorTests

@@ -8,7 +8,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Jobs 6 to 8: a question, a lost-connection report and a dispensing query, each sent to the
+    /// A question, a lost-connection report and a dispensing query, each sent to the
     /// central database, kept locally and listed in its history, as the Question and History
     /// screens do it.
     /// </summary>

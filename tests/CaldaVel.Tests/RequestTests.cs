@@ -11,7 +11,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Job 9: a product request to a warehouse (Peticiones/Question) and its history
+    /// A product request to a warehouse (Peticiones/Question) and its history
     /// (Peticiones/History and its dialog).
     /// </summary>
     public class RequestTests

@@ -9,7 +9,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Jobs 1 to 3: start-up routing (MainWindow), sign-in and sign-out (Login, Main), and what
+    /// Start-up routing (MainWindow), sign-in and sign-out (Login, Main), and what
     /// Main reports of the member.
     /// </summary>
     public class StartUpAndSignInTests

@@ -13,7 +13,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Job 10: rapid test registration (Views/TestCovid/New) and its history (History).
+    /// Rapid test registration (Views/TestCovid/New) and its history (History).
     /// </summary>
     public class TestCovidTests
     {

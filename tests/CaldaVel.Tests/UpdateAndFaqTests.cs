@@ -11,7 +11,7 @@ using Xunit;
 namespace CaldaVel.Tests
 {
     /// <summary>
-    /// Jobs 4 and 5: the update check of Main (running version 1.0) and the FAQ refresh of the
+    /// The update check of Main (running version 1.0) and the FAQ refresh of the
     /// Dudas button.
     /// </summary>
     public class UpdateAndFaqTests
