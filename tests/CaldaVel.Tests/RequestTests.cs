@@ -34,7 +34,7 @@ namespace CaldaVel.Tests
             string almacen;
             using (var context = new syvodex_web_prodEntities())
             {
-                productos = ProductManagemet.mapperProduct(context.PETICIONES_PRODUCTOS.Where(x => x.borradoLogico != true).ToList());
+                productos = ProductManagement.mapperProduct(context.PETICIONES_PRODUCTOS.Where(x => x.borradoLogico != true).ToList());
                 int idFarma = Convert.ToInt32(Tools.getFarmacia());
                 almacen = context.CONTACTOS_NAVISION.FirstOrDefault(x => x.idContactoNavision == idFarma).almacen;
             }
@@ -46,8 +46,8 @@ namespace CaldaVel.Tests
             var cabeceraLocal = new L_PETICIONES_CABECERA { contacto_Navision = TestData.Pharmacy, fechaPeticion = DateTime.Now, idPeticion = 0, almacen = almacen };
             var cabeceraProd = new PETICIONES_CABECERA { contacto_Navision = TestData.Pharmacy, fechaPeticion = DateTime.Now, almacen = almacen };
             var listProducts = productos.Where(x => x.cantidad > 0).ToList();
-            var lineasLocal = ProductManagemet.getConsultaLineasLocal(0, listProducts);
-            var lineasProd = ProductManagemet.getConsultaLineasProd(0, listProducts);
+            var lineasLocal = ProductManagement.getConsultaLineasLocal(0, listProducts);
+            var lineasProd = ProductManagement.getConsultaLineasProd(0, listProducts);
             bool enviado = true;
             using (var ctx = new syvodex_web_prodEntities())
             {

@@ -164,9 +164,9 @@ namespace CaldaVel.Views.Peticiones
                 // positive quantity become order lines, so an all-zero grid would send a header
                 // with no lines.
                 var listProducts = ((List<ProductDTO>)myDataGrid.Items.SourceCollection).Where(x => x.cantidad > 0).ToList();
-                var consultaLineasLocal = CaldaVel.BL.ProductManagemet.getConsultaLineasLocal(0, listProducts);
+                var consultaLineasLocal = CaldaVel.BL.ProductManagement.getConsultaLineasLocal(0, listProducts);
                 var consultaLineasLocalFinal = new List<L_PETICIONES_LINEAS>();
-                var consultaLineasProd = CaldaVel.BL.ProductManagemet.getConsultaLineasProd(0, listProducts);
+                var consultaLineasProd = CaldaVel.BL.ProductManagement.getConsultaLineasProd(0, listProducts);
                 var consultaLineasProdFinal = new List<PETICIONES_LINEAS>();
                 bool enviado = true;
                 int idCab = 0;
@@ -291,7 +291,7 @@ namespace CaldaVel.Views.Peticiones
 
             using (var context = new syvodex_web_prodEntities())
             {
-                myData = BL.ProductManagemet.mapperProduct(context.PETICIONES_PRODUCTOS.Where(x => x.borradoLogico != true).ToList());
+                myData = BL.ProductManagement.mapperProduct(context.PETICIONES_PRODUCTOS.Where(x => x.borradoLogico != true).ToList());
             }
 
             return myData;

@@ -6,7 +6,7 @@ using System.Collections.Generic;
 
 namespace CaldaVel.BL
 {
-    public static class ProductManagemet
+    public static class ProductManagement
     {
         public static List<ProductDTO> mapperProduct(List<PETICIONES_PRODUCTOS> products)
         {
