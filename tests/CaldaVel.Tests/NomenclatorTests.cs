@@ -35,7 +35,7 @@ namespace CaldaVel.Tests
                 new Prod.PRODUCTOS { idProducto = 3, nombre = "Tiras", idCategoria = 2, codesp = "700003" },
                 new Prod.PRODUCTOS_CAMBIOS_PRECIO { codProducto = "700001", cambiosPrecioPVPIva = 2.75m, cambiosPrecioFechaCambio = upcoming });
 
-            // InicializeComboBox: the categories by their order.
+            // InitializeComboBox: the categories by their order.
             Assert.Equal(new[] { "Tiras reactivas", "Productos farmacéuticos" },
                 mysql.ChargeCategoriasProducto().OrderBy(x => x.orden).Select(x => x.nombre));
 
