@@ -35,7 +35,7 @@ namespace CaldaVel.Views
 
 
             //Directorio para guardar la actualización
-            string basePath = Tools.getBasePath() + "Updates";
+            string basePath = Tools.getBasePath() + Constants.UpdateFolder;
             if (!Directory.Exists(basePath))
             {
                 Directory.CreateDirectory(basePath);
@@ -43,7 +43,7 @@ namespace CaldaVel.Views
 
             string version = syvodexVersion.Version.ToString().Replace(",", ".");
             //Nombre del instalador a descargar
-            this.FullFile = basePath + "\\" + "CaldaVel_" + version + ".exe";
+            this.FullFile = basePath + "\\" + Constants.AppName + "_" + version + Constants.AppExtension;
 
             DownloadFile(syvodexVersion.link, FullFile);
             lbVersion.Content += version;
