@@ -27,10 +27,10 @@ namespace CaldaVel.Views.Conexion
                 Tools.DudasUpdatedToYes();
 
             // Same layout allowance as the query form: total height less 285.
-            this.myHeight = Tools.getTotalHeight() - 285;
+            this.myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
 
-            this.ScrollV.Height = this.myHeight - 0;
-            this.Grid.Height = this.myHeight - 20;
+            this.ScrollV.Height = this.myHeight - Constants.DifScrollV;
+            this.Grid.Height = this.myHeight - Constants.DifGrid;
 
             ListToDatagrid(HistoryClass.getListHistoryClass(Constants.TipoNoConexion));
         }

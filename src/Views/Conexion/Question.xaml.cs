@@ -22,7 +22,7 @@ namespace CaldaVel.Views.Conexion
         {
             InitializeComponent();
 
-            myHeight = Tools.getTotalHeight() - 285;
+            myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
 
             lbError.Visibility = Visibility.Collapsed;
 

@@ -23,10 +23,10 @@ namespace CaldaVel.Views.Dispensacion
                 Tools.DispensacionesUpdatedToYes();
             }
 
-            myHeight = Tools.getTotalHeight() - 285;
-            this.ScrollV.Height = myHeight - 00;
+            myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
+            this.ScrollV.Height = myHeight - Constants.DifScrollV;
             // The grid is 20 units shorter than the scroll viewer it sits in.
-            this.Grid.Height = myHeight - 20;
+            this.Grid.Height = myHeight - Constants.DifGrid;
             
             ListToDatagrid(HistoryClass.getListHistoryClass(13));
         }

@@ -31,7 +31,7 @@ namespace CaldaVel.Views.Dispensacion
             userLogged = Tools.GetLoggedUser();
             // The usable height is the total height less 285 fixed units, e.g. a total of 900
             // gives 615.
-            this.myHeight = Tools.getTotalHeight() - 285;
+            this.myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
             string numfarmacia = "Sin Conexión";
             lbError.Visibility = Visibility.Collapsed;
             lbFarmacia.Content = userLogged.nombre;

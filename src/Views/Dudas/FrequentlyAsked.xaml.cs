@@ -21,8 +21,8 @@ namespace CaldaVel.Views.Dudas
         {
             InitializeComponent();
             // The grid is sized from the total height minus 285, leaving a further 20 for margins.
-            this.myHeight = Tools.getTotalHeight() - 285;
-            this.GridFAQ.Height = myHeight - 20;
+            this.myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
+            this.GridFAQ.Height = myHeight - Constants.DifGrid;
             ListToDatagrid(listaPreguntas());
         }
 

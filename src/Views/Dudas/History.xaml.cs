@@ -23,10 +23,10 @@ namespace CaldaVel.Views.Dudas
                 Tools.DudasUpdatedToYes();
             }
 
-            this.myHeight = Tools.getTotalHeight() - 285;
+            this.myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
 
-            this.ScrollV.Height = this.myHeight - 0;
-            this.Grid.Height = this.myHeight - 20;
+            this.ScrollV.Height = this.myHeight - Constants.DifScrollV;
+            this.Grid.Height = this.myHeight - Constants.DifGrid;
             // The list is loaded after the sync above, so it includes any queries that were just
             // synchronised.
             ListToDatagrid(HistoryClass.getListHistoryClass(Constants.TipoDudaIncidencia));

@@ -23,8 +23,8 @@ namespace CaldaVel.Views.Dudas
             InitializeComponent();
             // ScrollV is sized from the total height of the window, so the form scrolls instead of
             // growing past the available space.
-            myHeight = Tools.getTotalHeight() - 285;
-            this.ScrollV.Height = myHeight - 00;
+            myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
+            this.ScrollV.Height = myHeight - Constants.DifScrollV;
 
             lbError.Visibility = Visibility.Hidden;
             // This stays "Sin Conexión" when there is no connection, and lbNumFarmacia then shows

@@ -21,9 +21,9 @@ namespace CaldaVel.Views.Peticiones
             {
                 Tools.PeticionesUpdatedToYes();
             }
-            myHeight = Tools.getTotalHeight() - 285;
-            ScrollV.Height = myHeight - 0;
-            Grid.Height = myHeight - 20;
+            myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
+            ScrollV.Height = myHeight - Constants.DifScrollV;
+            Grid.Height = myHeight - Constants.DifGrid;
             ListToDatagrid(HistoryClassPeticiones.getListHistoryClassPeticiones());
         }
 

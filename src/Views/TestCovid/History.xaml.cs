@@ -28,9 +28,9 @@ namespace CaldaVel.Views.TestCovid
             }
             // 285 units of the total height are kept for the rest of the window. For example, a
             // total of 1000 gives 715 for the scroll viewer and 695 for the grid.
-            myHeight = Tools.getTotalHeight() - 285;
-            ScrollV.Height = myHeight - 0;
-            Grid.Height = myHeight - 20;
+            myHeight = Tools.getTotalHeight() - Constants.semiOpenHeight;
+            ScrollV.Height = myHeight - Constants.DifScrollV;
+            Grid.Height = myHeight - Constants.DifGrid;
             ListToDatagrid(tests);
         }
 
