@@ -2,11 +2,11 @@ namespace CaldaVel.Models.prod
 {
     using System;
     
+    /// <summary>
+    /// Related product values stored in doubles, so rounding can differ from decimal prices.
+    /// </summary>
     public partial class C_COFAWIN_VARS
     {
-        /// <summary>
-        /// Related product values stored in doubles, so rounding can differ from decimal prices.
-        /// </summary>
         public Nullable<int> pre { get; set; }
         public string name { get; set; }
         public Nullable<int> cod { get; set; }

@@ -2,11 +2,11 @@ namespace CaldaVel.Models.prod
 {
     using System;
     
+    /// <summary>
+    /// One product change, holding old and new prices as doubles.
+    /// </summary>
     public partial class HISTORIAL_CAMBIOS_PRODUCTOS
     {
-        /// <summary>
-        /// One product change, holding old and new prices as doubles.
-        /// </summary>
         public int idHistorialCambio { get; set; }
         public int idProducto { get; set; }
         public Nullable<int> idTipoCambio { get; set; }
